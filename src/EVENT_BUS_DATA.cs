@@ -1,0 +1,104 @@
+/// <summary>
+/// Member order sets the integer values, so new events should go at the end if those values are
+/// stored or serialized.
+/// </summary>
+public enum EVENT {
+    // GENERAL
+    CREATE_PLAYER,
+    TOGGLE_PLAYER_FLASHLIGHT,
+    ROTATE_PLAYER_CAMERA,
+    CHANGE_PLAYER_HEALTH,
+    PLAYER_LOOK_TARGET,
+    PLAYER_LOOK_VECTOR,
+    RESPAWN_PLAYER,
+    PLAYER_DEATH,
+    MOVE_PLAYER,
+    ATTRACT_MONSTERS,
+
+    SET_UI_NOTE_RENDER_OBJECT,
+    HIGHLIGHT_OBJECT,
+    SEND_KEYS_TO_UI,
+    TOGGLE_PAUSEMENU,
+    INTERACT_UI,
+    CLOSE_UI,
+    OPEN_UI,
+
+    INTERACT_WITH_NOTE_OR_KEY,
+    INTERACT_WITH_DOOR,
+    BANG_DOOR,
+    OPEN_DOOR,
+    DOOR_RELEASE,
+
+    REMOVE_FROM_INVENTORY,
+    ADD_TO_INVENTORY,
+
+    PLAY_AUDIO,
+    PLAY_3D_AUDIO,
+    STOP_AUDIO,
+    SET_AUDIO_PARAMETER,
+
+    CHANGE_GAMESTATE,
+    LOAD_NOTE_DATA,
+    UPDATE_DOOR_LIST,
+    MONSTER_ACTION,
+    CHANGE_HOUSE_LAYOUT,
+    TOGGLE_GAMEOBJECTS,
+    TOGGLE_EVENT_OBJECTS,
+    UPDATE_MONSTER_WAYPOINTS,
+    UPDATE_DOORS_ID,
+    CHECK_FOR_MONSTER_DEATH_ROOM,
+    TOGGLE_OFFMESHLINK_ACTIVE,
+    TOGGLE_LIGHTS,
+    TOGGLE_DEATH_ROOM_I_OBJECTS,
+    TOGGLE_DEATH_ROOM_II_OBJECTS,
+    TOGGLE_DEATH_ROOM_III_OBJECTS
+}
+
+/// <summary>
+/// Declared order gives NOTE 0, KEY 1 and DOOR 2.
+/// </summary>
+public enum INTERACTABLE_OBJECT_TYPE {
+    NOTE,
+    KEY,
+    DOOR
+}
+
+public enum INTERACTION {
+    MOUSE_ENTER,
+    MOUSE_EXIT,
+    MOUSE_DOWN,
+    MOUSE_UP
+}
+
+public enum GAME_STATE {
+    MAIN_MENU,
+    PAUSE_MENU,
+    MAIN_GAME,
+    GAME_OVER,
+    NOTE_VIEW,
+    CUTSCENE,
+    NEW_GAME
+}
+
+public enum MONSTER_ACTION {
+    SPAWN,
+    DISABLE,
+    MOVE
+}
+
+public enum MONSTERS {
+    OUTSIDER,
+    FOOTPRINTMONSTER,
+    SOLDIER,
+    OLD_LADY
+}
+
+public enum MONSTER_STATE {
+    IDLE,
+    ROAM
+}
+
+public enum WINDOW_SIZE {
+    MEDIUM,
+    LARGE
+}
