@@ -186,6 +186,11 @@ public class Door : InteractableObject
 
     void OnBangDoor(GameObject door, float force = 0f)
     {
+        // Only the banged door takes the push, and a locked one holds as in Interact.
+        if (door != gameObject || IsLocked)
+            return;
+
+        angularVelocity = Vector3.up * force;
     }
 
     public void ToggleLockState()

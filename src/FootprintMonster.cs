@@ -38,7 +38,9 @@ public class FootprintMonster : Monster
     
     public override void Start()
     {
-        // When player is null at Start, all setup is skipped, including base.Start.
+        player = Singleton<GameManager>.Instance.PlayerPosition;
+
+        // When the game has no player yet, all setup is skipped, including base.Start.
         if (player != null)
         {
             base.Start();

@@ -6,6 +6,11 @@ public class IntroOutro : MonoBehaviour
 {
     private FMOD.Studio.EventInstance eventInstance;
 
+    private void Start()
+    {
+        StartCoroutine(SkipIntro());
+    }
+
     /// <summary>
     /// Order matters: the player is created and door lists are updated before monsters spawn, and
     /// waypoints are sent after spawning but before the monsters are disabled again.
@@ -34,9 +39,9 @@ public class IntroOutro : MonoBehaviour
         EventManager.TriggerEvent(EVENT.CLOSE_UI);
         EventManager.TriggerEvent<string>(EVENT.OPEN_UI, "HUD");
 
-        // The assignment runs first, so GameManager holds GAMEPLAY before any listener sees the
+        // The assignment runs first, so GameManager holds MAIN_GAME before any listener sees the
         // event.
-        EventManager.TriggerEvent<GAME_STATE>(EVENT.CHANGE_GAME_STATE, Singleton<GameManager>.Instance.GameState = GAME_STATE.GAMEPLAY);
+        EventManager.TriggerEvent<GAME_STATE>(EVENT.CHANGE_GAMESTATE, Singleton<GameManager>.Instance.GameState = GAME_STATE.MAIN_GAME);
 
         EventManager.TriggerEvent(EVENT.CREATE_PLAYER);
         EventManager.TriggerEvent(EVENT.UPDATE_DOOR_LIST);
@@ -61,7 +66,7 @@ public class IntroOutro : MonoBehaviour
     }
 
     /// <summary>
-    /// Meant to run as a coroutine; it polls once per frame until Space is pressed.
+    /// Started as a coroutine by Start; it polls once per frame until Space is pressed.
     /// </summary>
     public IEnumerator SkipIntro()
     {
@@ -114,7 +119,7 @@ public class IntroOutro : MonoBehaviour
         EventManager.TriggerEvent<string>(EVENT.OPEN_UI, "MainMenu");
 
         // GameState is set before the event fires, as in SetNewGameActive.
-        EventManager.TriggerEvent<GAME_STATE>(EVENT.CHANGE_GAME_STATE, Singleton<GameManager>.Instance.GameState = GAME_STATE.MENU);
+        EventManager.TriggerEvent<GAME_STATE>(EVENT.CHANGE_GAMESTATE, Singleton<GameManager>.Instance.GameState = GAME_STATE.MAIN_MENU);
     }
 
 }
