@@ -40,10 +40,10 @@ public static class Program
         switch (a[0])
         {
             case "frames": Frames(int.Parse(a[1])); break;
-            case "axis": Input.SetAxis(a[1], float.Parse(a[2])); break;
+            case "axis": Input.SetAxis(string.Join(" ", a[1..^1]), float.Parse(a[^1])); break;
             case "key": Input.PressKey(Enum.Parse<KeyCode>(a[1], true)); break;
             case "pointer": Pointer(Path(a[1]), a[2]); break;
-            case "click": Pointer(Path(a[1]), "down"); Pointer(Path(a[1]), "up"); break;
+            case "click": Pointer(Path(a[1]), "down"); if (Path(a[1]).activeInHierarchy) Pointer(Path(a[1]), "up"); break;
             case "send": Send(Path(a[1]), a[2], a.Skip(3).ToArray()); break;
             case "show": Show(); break;
             case "inspect": Inspect(Path(a[1])); break;
@@ -63,6 +63,8 @@ public static class Program
 
     static void Pointer(GameObject target, string what)
     {
+        // The event system reaches only what is shown.
+        if (!target.activeInHierarchy) { Console.WriteLine($"host: {target.name} is not shown"); return; }
         var data = new PointerEventData();
         foreach (var c in target.GetComponents<Component>().ToList())
             switch (what)
@@ -118,7 +120,7 @@ public static class Program
             if (!panel.gameObject.activeSelf) continue;
             Console.WriteLine("open: " + panel.name);
             foreach (var text in panel.GetComponentsInChildren<Text>())
-                Console.WriteLine($"  {text.name} at {text.transform.position}: \"{text.text}\" alpha {text.color.a:F3}");
+                Console.WriteLine($"  {(text.transform.parent == panel ? "" : text.transform.parent.name + "/")}{text.name} at {text.transform.position}: \"{text.text}\" alpha {text.color.a:F3}");
             foreach (Transform t in panel.GetComponentsInChildren<Transform>().Where(t => t.name == "Highlight" || t.name == "Checkmark"))
                 Console.WriteLine($"  {t.parent.name}/{t.name}");
         }
@@ -135,7 +137,8 @@ public static class Program
             if (c is Behaviour b) Console.Write($" enabled={b.enabled}");
             if (c is Collider col) Console.Write($" enabled={col.enabled} bounds={col.bounds}");
             if (c is Renderer r) Console.Write($" enabled={r.enabled} visible={r.isVisible}");
-            for (var type = c.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+            for (var type = c.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && !(c is Transform); type = type.BaseType)
+                if (!type.IsGenericType)
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!f.Name.Contains('<') && !f.IsLiteral)
                         Console.Write($" {f.Name}={Format(f.GetValue(f.IsStatic ? null : c))}");

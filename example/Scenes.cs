@@ -152,7 +152,7 @@ public static class Scenes
     // ---------------------------------------------------------------- the house
     static GameObject Trigger(string name, Vector3 position, Action<InteractableObject> set, Vector3? size = null)
     {
-        var go = Box(Make(name, null, position), size ?? new Vector3(0.8f, 0.8f, 0.8f), true);
+        var go = Box(Make(name, null, position), size ?? new Vector3(0.8f, 0.15f, 0.8f), true);
         Add(go, set);
         return go;
     }
@@ -196,6 +196,8 @@ public static class Scenes
         Wall("WallNorthRight", new Vector3(10.25f, 1.5f, 10), new Vector3(19.5f, 3, 0.2f));
         Wall("WallEastLeft", new Vector3(6, 1.5f, -5.25f), new Vector3(0.2f, 3, 9.5f));
         Wall("WallEastRight", new Vector3(6, 1.5f, 5.25f), new Vector3(0.2f, 3, 9.5f));
+        Wall("WallEastTop", new Vector3(6, 2.55f, 0), new Vector3(0.2f, 0.9f, 1));
+        Wall("WallNorthTop", new Vector3(0, 2.55f, 10), new Vector3(1, 0.9f, 0.2f));
         Visible(Box(Make("Ceiling", null, new Vector3(0, 1.675f, -5)), new Vector3(3, 0.45f, 4)), "Plaster");
 
         // The player: capsule on the floor, camera at eye height, flashlight in hand.
@@ -220,7 +222,7 @@ public static class Scenes
             i.Type = INTERACTABLE_OBJECT_TYPE.KEY; i.ObjectID = 7; i.HighlightOnMouseOver = true;
         });
         Door("LockedDoor", new Vector3(6, 0, -0.5f), -90, 7, true);
-        Trigger("Ending", new Vector3(8, 2, 0), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Outro" }; i.RoomsToBeUnloaded = new List<string> { "House", "Cellar", "Attic" }; }, new Vector3(0.4f, 0.8f, 2));
+        Trigger("Ending", new Vector3(8, 0.075f, 0), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Outro" }; i.RoomsToBeUnloaded = new List<string> { "House", "Cellar", "Attic" }; }, new Vector3(0.4f, 0.15f, 2));
 
         // North: the hall door with its off-mesh link, the hall beyond.
         var hallDoor = Door("HallDoor", new Vector3(-0.5f, 0, 10), 0, 3, false);
@@ -257,7 +259,7 @@ public static class Scenes
         });
         footprints.SetActive(false);
 
-        // Trigger objects, overhead so that they are touched but hide nothing: south-west for the house's changes.
+        // Trigger objects, pads on the floor that the player steps on: south-west for the house's changes.
         var lights = Make("Lights", null, new Vector3(0, 2.9f, 0));
         Add<LightSwitcher>(lights);
         Make("Lamp1", lights.transform, new Vector3(-2, 0, 0), typeof(Light));
@@ -267,25 +269,25 @@ public static class Scenes
         Make("Flowers", vase.transform, new Vector3(0, 0.5f, 0));
         var painting = Make("Painting", null, new Vector3(-3, 2, 3));
         painting.SetActive(false);
-        Trigger("LightsTrigger", new Vector3(-1.2f, 2, -1.2f), i => i.WillToggleLights = true);
-        Trigger("ToggleTrigger", new Vector3(-1.9f, 2, -1.9f), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { vase, painting }; });
-        Trigger("LockTrigger", new Vector3(-2.6f, 2, -2.6f), i => { i.CanToggleDoorLock = true; i.DoorsToBeToggled = new List<Door> { hallDoor }; });
-        Trigger("LayoutTrigger", new Vector3(-3.3f, 2, -3.3f), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Attic" }; i.RoomsToBeUnloaded = new List<string> { "Cellar" }; });
-        Trigger("MonsterTrigger", new Vector3(-4.0f, 2, -4.0f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
-        Trigger("AmbienceTrigger", new Vector3(-4.7f, 2, -4.7f), i => { i.CanPlayAudioEvent = true; i.StopOtherAmbienceTracks = true; i.EventPath = "event:/Ambience/HOUSE_CHANGED"; });
+        Trigger("LightsTrigger", new Vector3(-1.2f, 0.075f, -1.2f), i => i.WillToggleLights = true);
+        Trigger("ToggleTrigger", new Vector3(-1.9f, 0.075f, -1.9f), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { vase, painting }; });
+        Trigger("LockTrigger", new Vector3(-2.6f, 0.075f, -2.6f), i => { i.CanToggleDoorLock = true; i.DoorsToBeToggled = new List<Door> { hallDoor }; });
+        Trigger("LayoutTrigger", new Vector3(-3.3f, 0.075f, -3.3f), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Attic" }; i.RoomsToBeUnloaded = new List<string> { "Cellar" }; });
+        Trigger("MonsterTrigger", new Vector3(-4.0f, 0.075f, -4.0f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
+        Trigger("AmbienceTrigger", new Vector3(-4.7f, 0.075f, -4.7f), i => { i.CanPlayAudioEvent = true; i.StopOtherAmbienceTracks = true; i.EventPath = "event:/Ambience/HOUSE_CHANGED"; });
         // South: the old lady rings ahead; south-east: the monsters are moved and sent away.
         var oldLadySpawn = Make("OldLadySpawn", null, new Vector3(0, 0, -9));
-        Trigger("OldLadyTrigger", new Vector3(0, 2, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = oldLadySpawn; });
+        Trigger("OldLadyTrigger", new Vector3(0, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = oldLadySpawn; });
         var farAway = Make("FarAway", null, new Vector3(0, 0, 25));
-        Trigger("MoveTrigger", new Vector3(1.2f, 2, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.MOVE; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = farAway; });
-        Trigger("DisableTrigger", new Vector3(1.9f, 2, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; });
+        Trigger("MoveTrigger", new Vector3(1.2f, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.MOVE; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = farAway; });
+        Trigger("DisableTrigger", new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; });
         // North: the footprint monster is let loose.
-        Trigger("FootprintTrigger", new Vector3(0, 2, 3), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });
+        Trigger("FootprintTrigger", new Vector3(0, 0.075f, 3), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });
 
         // Audio zones: the house's ambience where the player starts, a one-shot creak east, its intensity west.
-        Add<AudioEventTrigger>(Box(Make("HouseAmbience", null, new Vector3(0, 2, 0)), new Vector3(1.2f, 0.8f, 1.2f), true), a => a.audioEventToPlay = "event:/Ambience/SEARCHING_THE_HOUSE");
-        Add<AudioEventTrigger>(Box(Make("Creak", null, new Vector3(1.6f, 2, 0)), new Vector3(0.4f, 0.8f, 2), true), a => { a.audioEventToPlay = "event:/SFX/Environment/FLOOR_CREAK"; a.IsOneShot = true; });
-        Add<AudioEventTrigger>(Box(Make("AmbienceIntensity", null, new Vector3(-2.2f, 2, 0)), new Vector3(0.4f, 0.8f, 2), true), a =>
+        Add<AudioEventTrigger>(Box(Make("HouseAmbience", null, new Vector3(0, 0.075f, 0)), new Vector3(1.2f, 0.15f, 1.2f), true), a => a.audioEventToPlay = "event:/Ambience/SEARCHING_THE_HOUSE");
+        Add<AudioEventTrigger>(Box(Make("Creak", null, new Vector3(1.6f, 0.075f, 0)), new Vector3(0.4f, 0.15f, 2), true), a => { a.audioEventToPlay = "event:/SFX/Environment/FLOOR_CREAK"; a.IsOneShot = true; });
+        Add<AudioEventTrigger>(Box(Make("AmbienceIntensity", null, new Vector3(-2.2f, 0.075f, 0)), new Vector3(0.4f, 0.15f, 2), true), a =>
         {
             a.setAudioParameter = true; a.parameterEventName = "SEARCHING_THE_HOUSE"; a.audioParameter = "Intensity"; a.audioParameterValue = 1;
         });

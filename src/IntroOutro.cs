@@ -115,6 +115,9 @@ public class IntroOutro : MonoBehaviour
             }
         }
 
+        // Unload the outro room
+        EventManager.TriggerEvent<List<string>, List<string>>(EVENT.CHANGE_HOUSE_LAYOUT, roomsToBeLoaded, roomsToBeUnloaded);
+
         EventManager.TriggerEvent(EVENT.CLOSE_UI);
         EventManager.TriggerEvent<string>(EVENT.OPEN_UI, "MainMenu");
 

@@ -21,7 +21,7 @@ namespace UnityEngine
         public void SetVector(string property, Vector4 value) => values[property] = value;
         public void SetTexture(string property, Texture value) => values[property] = value?.name;
         public object Get(string property) => values.TryGetValue(property, out var v) ? v : null;
-        public override string ToString() => $"Material({shader?.name}: {string.Join(", ", values.Select(v => $"{v.Key}={v.Value}"))})";
+        public override string ToString() => $"{name}({shader?.name}: {string.Join(", ", values.Select(v => $"{v.Key}={v.Value}"))})";
     }
 
     public class Texture : Object

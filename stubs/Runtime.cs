@@ -280,6 +280,7 @@ namespace UnityEngine
                 if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
             }
             var root = (GameObject)map[source];
+            root.name += "(Clone)";
             if (position.HasValue) { root.transform.localPosition = position.Value; root.transform.localRotation = rotation.Value; }
             root.sceneData = assetDepth > 0 ? null : building ?? scenes.FirstOrDefault();
             root.sceneData?.roots.Add(root);
