@@ -27,6 +27,7 @@ public static class Program
             catch (Exception e) { Console.WriteLine($"host: {e.Message}"); }
         }
         if (Application.isQuitting) Console.WriteLine("host: the game quit");
+        Runtime.Shutdown();
         return 0;
     }
 
@@ -43,7 +44,7 @@ public static class Program
             case "axis": Input.SetAxis(string.Join(" ", a[1..^1]), float.Parse(a[^1])); break;
             case "key": Input.PressKey(Enum.Parse<KeyCode>(a[1], true)); break;
             case "pointer": Pointer(Path(a[1]), a[2]); break;
-            case "click": Pointer(Path(a[1]), "down"); if (Path(a[1]).activeInHierarchy) Pointer(Path(a[1]), "up"); break;
+            case "click": Pointer(Path(a[1]), "down"); if (!Application.isQuitting && Path(a[1]).activeInHierarchy) Pointer(Path(a[1]), "up"); break;
             case "send": Send(Path(a[1]), a[2], a.Skip(3).ToArray()); break;
             case "show": Show(); break;
             case "inspect": Inspect(Path(a[1])); break;

@@ -159,11 +159,11 @@ public static class Scenes
 
     static Door Door(string name, Vector3 position, float yaw, int id, bool locked)
     {
-        var root = Box(Make(name, null, position), new Vector3(1, 0.3f, 0.3f), true, new Vector3(0.5f, 0.25f, 0));
+        var root = Box(Make(name, null, position), new Vector3(1.2f, 0.3f, 0.3f), true, new Vector3(0.6f, 0.25f, 0));
         root.transform.localRotation = Quaternion.Euler(0, yaw, 0);
         root.tag = "Door";
         var door = Add<Door>(root, d => { d.ObjectID = id; d.IsLocked = locked; });
-        var panel = Visible(Box(Make("Door", Make("Hinge", root.transform, Vector3.zero).transform, new Vector3(0.5f, 1.05f, 0)), new Vector3(1, 2.1f, 0.1f)), "Wood");
+        var panel = Visible(Box(Make("Door", Make("Hinge", root.transform, Vector3.zero).transform, new Vector3(0.6f, 1.05f, 0)), new Vector3(1.2f, 2.1f, 0.1f)), "Wood");
         panel.tag = "Door";
         Add<Rigidbody>(panel, r => r.isKinematic = true);
         Add<PhysicsObject>(panel);
@@ -192,19 +192,19 @@ public static class Scenes
         Add<NavMeshSourceTag>(floor);
         Add<NavMeshSourceTag>(Add<Terrain>(Make("Garden", null, new Vector3(0, -0.5f, -40)), t => t.terrainData = new TerrainData { name = "GardenData" }).gameObject);
         Wall("WallWest", new Vector3(-5.5f, 1.5f, 0), new Vector3(1, 3, 20));
-        Wall("WallNorthLeft", new Vector3(-10.25f, 1.5f, 10), new Vector3(19.5f, 3, 0.2f));
-        Wall("WallNorthRight", new Vector3(10.25f, 1.5f, 10), new Vector3(19.5f, 3, 0.2f));
-        Wall("WallEastLeft", new Vector3(6, 1.5f, -5.25f), new Vector3(0.2f, 3, 9.5f));
-        Wall("WallEastRight", new Vector3(6, 1.5f, 5.25f), new Vector3(0.2f, 3, 9.5f));
-        Wall("WallEastTop", new Vector3(6, 2.55f, 0), new Vector3(0.2f, 0.9f, 1));
-        Wall("WallNorthTop", new Vector3(0, 2.55f, 10), new Vector3(1, 0.9f, 0.2f));
+        Wall("WallNorthLeft", new Vector3(-10.3f, 1.5f, 10), new Vector3(19.4f, 3, 0.2f));
+        Wall("WallNorthRight", new Vector3(10.3f, 1.5f, 10), new Vector3(19.4f, 3, 0.2f));
+        Wall("WallEastLeft", new Vector3(6, 1.5f, -5.3f), new Vector3(0.2f, 3, 9.4f));
+        Wall("WallEastRight", new Vector3(6, 1.5f, 5.3f), new Vector3(0.2f, 3, 9.4f));
+        Wall("WallEastTop", new Vector3(6, 2.55f, 0), new Vector3(0.2f, 0.9f, 1.2f));
+        Wall("WallNorthTop", new Vector3(0, 2.55f, 10), new Vector3(1.2f, 0.9f, 0.2f));
         Visible(Box(Make("Ceiling", null, new Vector3(0, 1.675f, -5)), new Vector3(3, 0.45f, 4)), "Plaster");
 
         // The player: capsule on the floor, camera at eye height, flashlight in hand.
         var player = Make("Player", null, new Vector3(0, 1, 0));
         player.tag = "Player";
         player.layer = LayerMask.NameToLayer("Player");
-        Add<CapsuleCollider>(player);
+        Add<CapsuleCollider>(player, c => c.radius = 0.4f);
         Add<Rigidbody>(player, r => r.isKinematic = true);
         Add<Player>(player);
         var camera = Make("Camera", player.transform, new Vector3(0, 0.5f, 0), typeof(Camera));
@@ -221,11 +221,11 @@ public static class Scenes
         {
             i.Type = INTERACTABLE_OBJECT_TYPE.KEY; i.ObjectID = 7; i.HighlightOnMouseOver = true;
         });
-        Door("LockedDoor", new Vector3(6, 0, -0.5f), -90, 7, true);
+        Door("LockedDoor", new Vector3(6, 0, -0.6f), -90, 7, true);
         Trigger("Ending", new Vector3(8, 0.075f, 0), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Outro" }; i.RoomsToBeUnloaded = new List<string> { "House", "Cellar", "Attic" }; }, new Vector3(0.4f, 0.15f, 2));
 
         // North: the hall door with its off-mesh link, the hall beyond.
-        var hallDoor = Door("HallDoor", new Vector3(-0.5f, 0, 10), 0, 3, false);
+        var hallDoor = Door("HallDoor", new Vector3(-0.6f, 0, 10), 0, 3, false);
         Link("HallLink", new Vector3(0, 0, 9), new Vector3(0, 0, 11));
         foreach (var (name, position) in new[] { ("Waypoint0", new Vector3(0, 0, 14)), ("Waypoint1", new Vector3(0, 0, 5)), ("Waypoint2", new Vector3(4, 0, 20)) })
             Make(name, null, position).tag = "Waypoint";

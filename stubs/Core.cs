@@ -259,12 +259,9 @@ namespace UnityEngine
     public static class Application
     {
         public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        /// <summary>Set by Quit: the frame loop ends, and the host sends OnApplicationQuit with Runtime.Shutdown.</summary>
         public static bool isQuitting { get; private set; }
-        public static void Quit()
-        {
-            foreach (var mb in Runtime.Behaviours()) Runtime.Send(mb, "OnApplicationQuit");
-            isQuitting = true;
-        }
+        public static void Quit() => isQuitting = true;
     }
 
     public enum CursorMode { Auto, ForceSoftware }

@@ -229,6 +229,12 @@ namespace UnityEngine
             Input.down.Clear();
         }
 
+        /// <summary>The end of the program: every behaviour gets OnApplicationQuit.</summary>
+        public static void Shutdown()
+        {
+            foreach (var mb in Behaviours()) Send(mb, "OnApplicationQuit");
+        }
+
         internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;

@@ -30,3 +30,17 @@ public static class Host
         return end < 0 ? output.Substring(at) : output.Substring(at, end - at);
     }
 }
+
+/// <summary>Command sequences that several tests start from.</summary>
+public static class Play
+{
+    public const string NewGame = "click UIManager/Canvas/MainMenu/Buttons/Play; frames 5; send Intro SetNewGameActive; frames 3; ";
+    /// <summary>Turns by about `degrees` (the camera's easing adds up four times each frame's mouse input).</summary>
+    public static string Turn(float degrees) => $"axis Mouse X {degrees / 4}; frames 1; axis Mouse X 0; frames 20; ";
+    public static string Walk(int frames, string axis = "Vertical", int value = 1) => $"axis {axis} {value}; frames {frames}; axis {axis} 0; frames 30; ";
+    public const string Interact = "axis Interact 1; frames 2; axis Interact 0; frames 2; ";
+    /// <summary>East: picks up the key on the way and stops at the locked door.</summary>
+    public static readonly string ToLockedDoor = NewGame + Turn(90) + Walk(40) + Interact + Walk(40);
+    /// <summary>Looks up, then holds Interact while the mouse pulls down: the door swings away.</summary>
+    public const string PushDoor = "axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; axis Interact 1; frames 2; axis Mouse Y -0.3; frames 22; axis Mouse Y 0; axis Interact 0; frames 20; ";
+}
