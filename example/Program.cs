@@ -157,6 +157,9 @@ public static class Program
         IDictionary d => "{" + string.Join(", ", d.Keys.Cast<object>().Select(k => $"{Format(k)}: {Format(d[k])}")) + "}",
         IEnumerable e => "[" + string.Join(", ", e.Cast<object>().Select(Format)) + "]",
         float f => f.ToString("0.###"),
+        // The game's own plain objects (an inventory, a state machine) show their public fields.
+        _ when v.GetType().Assembly == typeof(GameManager).Assembly && !v.GetType().IsEnum && v.GetType().GetFields().Length > 0 =>
+            v.GetType().Name + "{" + string.Join(" ", v.GetType().GetFields().Select(f => $"{f.Name}={(f.GetValue(v) is object o && !(o is UnityEngine.Object) && o.GetType().IsClass && o.GetType().Assembly == v.GetType().Assembly ? o.GetType().Name : Format(f.GetValue(v)))}")) + "}",
         _ => v.ToString(),
     };
 }

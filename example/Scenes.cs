@@ -280,7 +280,7 @@ public static class Scenes
         Trigger("OldLadyTrigger", new Vector3(0, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = oldLadySpawn; });
         var farAway = Make("FarAway", null, new Vector3(0, 0, 25));
         Trigger("MoveTrigger", new Vector3(1.2f, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.MOVE; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = farAway; });
-        Trigger("DisableTrigger", new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; });
+        Trigger("DisableTrigger", new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = farAway; });
         // North: the footprint monster is let loose.
         Trigger("FootprintTrigger", new Vector3(0, 0.075f, 3), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });
 
