@@ -20,6 +20,8 @@ public static class Host
         return output;
     }
 
+    public static int Count(this string output, string text) => output.Split(text).Length - 1;
+
     /// <summary>What the given command printed, up to the next command.</summary>
     public static string After(this string output, string command, int occurrence = 1)
     {

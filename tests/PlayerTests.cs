@@ -39,7 +39,7 @@ public class PlayerTests
         string output = Host.Run(Play.NewGame + "axis Flashlight 1; frames 1; axis Flashlight 0; frames 1; inspect Player/Camera/Flashlight; axis Flashlight 1; frames 1; axis Flashlight 0; frames 1; inspect Player/Camera/Flashlight");
         Assert.Contains("Light: enabled=False", output.After("inspect Player/Camera/Flashlight"));
         Assert.Contains("Light: enabled=True", output.After("inspect Player/Camera/Flashlight", 2));
-        Assert.Equal(2, output.Split("FMOD start event:/SFX/Player/Interaction/FLASHLIGHT").Length - 1);
+        Assert.Equal(2, output.Count("FMOD start event:/SFX/Player/Interaction/FLASHLIGHT"));
     }
 
     const string ReadNote = "axis Interact 1; frames 2; axis Interact 0; frames 1; ";

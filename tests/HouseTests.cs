@@ -1,0 +1,53 @@
+using Xunit;
+
+public class HouseTests
+{
+    [Fact]
+    public void TriggerPadsChangeTheHouseAndTheirOneTimeEffectsFireOnce()
+    {
+        // South-west over the pads, then back over them.
+        string output = Host.Run(Play.NewGame + Play.Turn(-135) + Play.Walk(120) + Play.Turn(180) + Play.Walk(100) +
+            "show; inspect Lights/Lamp1; inspect Lights/Switch; inspect Vase/Flowers; inspect Painting; inspect HallDoor; inspect CH_Outsider(Clone); inspect AudioManager(Singleton)");
+        Assert.Contains("scenes: Managers, House, Attic\n", output.After("show"));
+        Assert.Contains("active False", output.After("inspect Lights/Lamp1"));
+        Assert.Contains("active True", output.After("inspect Lights/Switch"));
+        Assert.Contains("active False", output.After("inspect Vase/Flowers"));
+        Assert.Contains("active True", output.After("inspect Painting"));
+        Assert.Contains("IsLocked=True", output.After("inspect HallDoor"));
+        Assert.Contains("active True", output.After("inspect CH_Outsider(Clone)"));
+        Assert.Contains("currentState=ROAM", output.After("inspect CH_Outsider(Clone)"));
+        Assert.Contains("\"SEARCHING_THE_HOUSE\": event:/Ambience/SEARCHING_THE_HOUSE stopped", output.After("inspect AudioManager(Singleton)"));
+        Assert.Contains("\"HOUSE_CHANGED\": event:/Ambience/HOUSE_CHANGED playing", output.After("inspect AudioManager(Singleton)"));
+        Assert.Equal(1, output.Count("FMOD start event:/SFX/Environment/HOUSE_CHANGE\n"));
+        Assert.Equal(1, output.Count("FMOD start event:/Ambience/HOUSE_CHANGED"));
+    }
+
+    [Fact]
+    public void AudioZonesPlayOrSetAParameterOnceWhenThePlayerEnters()
+    {
+        string output = Host.Run(Play.NewGame + "inspect HouseAmbience; " + Play.Turn(-90) + Play.Walk(40) + "inspect AudioManager(Singleton); inspect AmbienceIntensity; " +
+            Play.Turn(180) + Play.Walk(90) + "inspect AudioManager(Singleton)");
+        Assert.Contains("FMOD start event:/Ambience/SEARCHING_THE_HOUSE", output.After("frames 3"));
+        Assert.Contains("active False", output.After("inspect HouseAmbience"));
+        Assert.Contains("SEARCHING_THE_HOUSE playing volume=1.00 timeline=0 at=(0.00, 0.00, 0.00) Intensity=1.00", output.After("inspect AudioManager(Singleton)"));
+        Assert.Contains("active False", output.After("inspect AmbienceIntensity"));
+        Assert.Equal(1, output.Count("FMOD start event:/SFX/Environment/FLOOR_CREAK"));
+        Assert.DoesNotContain("FLOOR_CREAK\":", output.After("inspect AudioManager(Singleton)", 2));
+    }
+
+    [Fact]
+    public void WalkingIntoTheWindowBreaksIt()
+    {
+        string output = Host.Run(Play.NewGame + Play.Turn(135) + "axis Vertical 1; frames 50; axis Vertical 0; frames 1; " +
+            "inspect Window; inspect WindowBroken(Clone); inspect WindowBroken(Clone)/Shard2; inspect WindowBroken(Clone)/Bugs");
+        string window = output.After("inspect Window");
+        Assert.Contains("triggering", output);
+        Assert.Contains("BoxCollider: enabled=False", window);
+        Assert.Contains("MeshRenderer: enabled=False", window);
+        Assert.Contains("active True", output.After("inspect WindowBroken(Clone)"));
+        // The blast point is 1.8 above and 0.3 behind the window: the upper right shard flies down, right and forward.
+        string shard = output.After("inspect WindowBroken(Clone)/Shard2").Split("velocity=(")[1];
+        Assert.Matches(@"^0\.\d\d, -\d+\.\d\d, 0\.\d\d\)", shard);
+        Assert.Contains("isPlaying=False", output.After("inspect WindowBroken(Clone)/Bugs"));
+    }
+}
