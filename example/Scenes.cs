@@ -221,11 +221,11 @@ public static class Scenes
         {
             i.Type = INTERACTABLE_OBJECT_TYPE.KEY; i.ObjectID = 7; i.HighlightOnMouseOver = true;
         });
-        Door("LockedDoor", new Vector3(6, 0, -0.6f), -90, 7, true);
+        var lockedDoor = Door("LockedDoor", new Vector3(6, 0, -0.6f), -90, 7, true);
         Trigger("Ending", new Vector3(8, 0.075f, 0), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Outro" }; i.RoomsToBeUnloaded = new List<string> { "House", "Cellar", "Attic" }; }, new Vector3(0.4f, 0.15f, 2));
 
         // North: the hall door with its off-mesh link, the hall beyond.
-        var hallDoor = Door("HallDoor", new Vector3(-0.6f, 0, 10), 0, 3, false);
+        Door("HallDoor", new Vector3(-0.6f, 0, 10), 0, 3, false);
         Link("HallLink", new Vector3(0, 0, 9), new Vector3(0, 0, 11));
         foreach (var (name, position) in new[] { ("Waypoint0", new Vector3(0, 0, 14)), ("Waypoint1", new Vector3(0, 0, 5)), ("Waypoint2", new Vector3(4, 0, 20)) })
             Make(name, null, position).tag = "Waypoint";
@@ -235,18 +235,18 @@ public static class Scenes
         blood.SetActive(false);
         Trigger("HallProps", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_I_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { blood }; });
         var outsiderSpawn = Make("OutsiderSpawn", null, new Vector3(0, 0, 20));
-        var soldier = Make("Soldier", null, new Vector3(0, 0, 28));
+        var soldier = Make("Soldier", null, new Vector3(0, 0, 40));
         soldier.transform.localRotation = Quaternion.Euler(0, 180, 0);
-        Add<NavMeshAgent>(soldier, a => a.speed = 1.5f);
+        Add<NavMeshAgent>(soldier, a => a.speed = 1f);
         Add<Animator>(soldier);
         Add<CapsuleCollider>(soldier, c => { c.height = 1.8f; c.center = new Vector3(0, 0.9f, 0); });
-        var barrel = Make("Barrel", Make("Gun", soldier.transform, new Vector3(0.3f, 1.3f, 0.3f)).transform, Vector3.zero);
+        var barrel = Make("Barrel", Make("Gun", soldier.transform, new Vector3(0.2f, 0.9f, 0.3f)).transform, Vector3.zero);
         Make("Muzzle", barrel.transform, new Vector3(0, 0, 0.5f));
         Add<Light>(Make("MuzzleFlash", barrel.transform, new Vector3(0, 0, 0.5f)), l => l.enabled = false);
         Add<Soldier>(soldier, s => { s.damageAmount = 0; Set(s, "seeingDistance", 6f); });
 
-        // The footprint monster waits, switched off, south of the hub.
-        var footprints = Make("FootprintMonster", null, new Vector3(0, 0.2f, -9));
+        // The footprint monster waits in the hall, switched off.
+        var footprints = Make("FootprintMonster", null, new Vector3(0, 0.2f, 16));
         Make("RightFoot", footprints.transform, new Vector3(0.15f, -0.19f, 0));
         Make("LeftFoot", footprints.transform, new Vector3(-0.15f, -0.19f, 0));
         Visible(footprints, "Shadow");
@@ -271,18 +271,19 @@ public static class Scenes
         painting.SetActive(false);
         Trigger("LightsTrigger", new Vector3(-1.2f, 0.075f, -1.2f), i => i.WillToggleLights = true);
         Trigger("ToggleTrigger", new Vector3(-1.9f, 0.075f, -1.9f), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { vase, painting }; });
-        Trigger("LockTrigger", new Vector3(-2.6f, 0.075f, -2.6f), i => { i.CanToggleDoorLock = true; i.DoorsToBeToggled = new List<Door> { hallDoor }; });
+        Trigger("LockTrigger", new Vector3(-2.6f, 0.075f, -2.6f), i => { i.CanToggleDoorLock = true; i.DoorsToBeToggled = new List<Door> { lockedDoor }; });
         Trigger("LayoutTrigger", new Vector3(-3.3f, 0.075f, -3.3f), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Attic" }; i.RoomsToBeUnloaded = new List<string> { "Cellar" }; });
         Trigger("MonsterTrigger", new Vector3(-4.0f, 0.075f, -4.0f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
         Trigger("AmbienceTrigger", new Vector3(-4.7f, 0.075f, -4.7f), i => { i.CanPlayAudioEvent = true; i.StopOtherAmbienceTracks = true; i.EventPath = "event:/Ambience/HOUSE_CHANGED"; });
         // South: the old lady rings ahead; south-east: the monsters are moved and sent away.
-        var oldLadySpawn = Make("OldLadySpawn", null, new Vector3(0, 0, -9));
+        var oldLadySpawn = Make("OldLadySpawn", null, new Vector3(0, 0, -8));
         Trigger("OldLadyTrigger", new Vector3(0, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = oldLadySpawn; });
         var farAway = Make("FarAway", null, new Vector3(0, 0, 25));
         Trigger("MoveTrigger", new Vector3(1.2f, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.MOVE; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = farAway; });
         Trigger("DisableTrigger", new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = farAway; });
-        // North: the footprint monster is let loose.
-        Trigger("FootprintTrigger", new Vector3(0, 0.075f, 3), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });
+        // South: the footprint monster is let loose in the hall; north, off the way to the hall door: the outsider comes.
+        Trigger("HallTrigger", new Vector3(-1.5f, 0.075f, 6), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
+        Trigger("FootprintTrigger", new Vector3(0, 0.075f, -2), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });
 
         // Audio zones: the house's ambience where the player starts, a one-shot creak east, its intensity west.
         Add<AudioEventTrigger>(Box(Make("HouseAmbience", null, new Vector3(0, 0.075f, 0)), new Vector3(1.2f, 0.15f, 1.2f), true), a => a.audioEventToPlay = "event:/Ambience/SEARCHING_THE_HOUSE");

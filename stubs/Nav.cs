@@ -42,6 +42,7 @@ namespace UnityEngine.AI
         public Vector3 startPos, endPos;
         public OffMeshLink offMeshLink;
         public bool valid => offMeshLink != null;
+        public override string ToString() => valid ? $"{startPos}->{endPos}" : "none";
     }
 
     public class NavMeshAgent : Behaviour
@@ -56,7 +57,9 @@ namespace UnityEngine.AI
         public OffMeshLinkData currentOffMeshLinkData;
 
         public bool isOnOffMeshLink => currentOffMeshLinkData.valid;
-        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, destination) : 0f;
+        /// <summary>Along the ground: agents keep their height.</summary>
+        public float remainingDistance => hasPath ? Vector3.Distance(Flat(transform.position), Flat(destination)) : 0f;
+        static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0, v.z);
 
         public bool SetDestination(Vector3 target)
         {
@@ -74,12 +77,12 @@ namespace UnityEngine.AI
 
         public void CompleteOffMeshLink() => currentOffMeshLinkData = default;
 
-        /// <summary>The nearest activated link whose one end lies on the straight way ahead, its other end further on.</summary>
+        /// <summary>The nearest activated link whose one end lies on the straight way ahead (along the ground), its other end further on.</summary>
         public OffMeshLinkData nextOffMeshLinkData
         {
             get
             {
-                Vector3 from = transform.position, way = destination - from;
+                Vector3 from = Flat(transform.position), way = Flat(destination) - from;
                 float length = way.magnitude;
                 OffMeshLinkData best = default;
                 float bestAlong = float.MaxValue;
@@ -89,9 +92,9 @@ namespace UnityEngine.AI
                     if (!link.activated || link.startTransform == null || link.endTransform == null) continue;
                     foreach (var (a, b) in new[] { (link.startTransform.position, link.endTransform.position), (link.endTransform.position, link.startTransform.position) })
                     {
-                        float along = Vector3.Dot(a - from, way) / length, beyond = Vector3.Dot(b - from, way) / length;
-                        Vector3 side = a - from - way / length * along;
-                        if (along < 0 || along > length || beyond <= along || new Vector2(side.x, side.z).magnitude > 0.5f || along >= bestAlong) continue;
+                        float along = Vector3.Dot(Flat(a) - from, way) / length, beyond = Vector3.Dot(Flat(b) - from, way) / length;
+                        Vector3 side = Flat(a) - from - way / length * along;
+                        if (along < 0 || along > length || beyond <= along || side.magnitude > 0.5f || along >= bestAlong) continue;
                         bestAlong = along;
                         best = new OffMeshLinkData { startPos = a, endPos = b, offMeshLink = link };
                     }
@@ -111,13 +114,14 @@ namespace UnityEngine.AI
             if (isStopped || isOnOffMeshLink || !hasPath || dt <= 0) return;
             float step = speed * dt;
             var link = nextOffMeshLinkData;
-            if (link.valid && Vector3.Distance(transform.position, link.startPos) <= step)
+            if (link.valid && Vector3.Distance(Flat(transform.position), Flat(link.startPos)) <= step)
             {
-                transform.position = link.startPos;
+                transform.position = new Vector3(link.startPos.x, transform.position.y, link.startPos.z);
                 currentOffMeshLinkData = link;
                 return;
             }
-            Vector3 next = Vector3.MoveTowards(transform.position, destination, step);
+            Vector3 here = transform.position;
+            Vector3 next = Vector3.MoveTowards(here, new Vector3(destination.x, here.y, destination.z), step);
             Vector3 heading = new Vector3(next.x - transform.position.x, 0, next.z - transform.position.z);
             if (updateRotation && heading.sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(heading);
             transform.position = next;

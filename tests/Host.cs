@@ -20,7 +20,13 @@ public static class Host
         return output;
     }
 
+    public static string Repeat(this string commands, int times) => string.Concat(System.Linq.Enumerable.Repeat(commands, times));
+
     public static int Count(this string output, string text) => output.Split(text).Length - 1;
+
+    /// <summary>The number printed after `name=` in what the command printed.</summary>
+    public static float Number(this string printed, string name) =>
+        float.Parse(System.Text.RegularExpressions.Regex.Match(printed, System.Text.RegularExpressions.Regex.Escape(name) + @"=\(?(-?[\d.E-]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 
     /// <summary>What the given command printed, up to the next command.</summary>
     public static string After(this string output, string command, int occurrence = 1)
@@ -43,6 +49,8 @@ public static class Play
     public const string Interact = "axis Interact 1; frames 2; axis Interact 0; frames 2; ";
     /// <summary>East: picks up the key on the way and stops at the locked door.</summary>
     public static readonly string ToLockedDoor = NewGame + Turn(90) + Walk(40) + Interact + Walk(40);
+    /// <summary>North past the outsider's pad, then in front of the hall door.</summary>
+    public static readonly string ToHallDoor = NewGame + Turn(-14) + Walk(60) + Turn(14) + Walk(15, "Horizontal") + Walk(30);
     /// <summary>Looks up, then holds Interact while the mouse pulls down: the door swings away.</summary>
     public const string PushDoor = "axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; axis Interact 1; frames 2; axis Mouse Y -0.3; frames 22; axis Mouse Y 0; axis Interact 0; frames 20; ";
 }

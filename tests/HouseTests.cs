@@ -7,13 +7,13 @@ public class HouseTests
     {
         // South-west over the pads, then back over them.
         string output = Host.Run(Play.NewGame + Play.Turn(-135) + Play.Walk(120) + Play.Turn(180) + Play.Walk(100) +
-            "show; inspect Lights/Lamp1; inspect Lights/Switch; inspect Vase/Flowers; inspect Painting; inspect HallDoor; inspect CH_Outsider(Clone); inspect AudioManager(Singleton)");
+            "show; inspect Lights/Lamp1; inspect Lights/Switch; inspect Vase/Flowers; inspect Painting; inspect LockedDoor; inspect CH_Outsider(Clone); inspect AudioManager(Singleton)");
         Assert.Contains("scenes: Managers, House, Attic\n", output.After("show"));
         Assert.Contains("active False", output.After("inspect Lights/Lamp1"));
         Assert.Contains("active True", output.After("inspect Lights/Switch"));
         Assert.Contains("active False", output.After("inspect Vase/Flowers"));
         Assert.Contains("active True", output.After("inspect Painting"));
-        Assert.Contains("IsLocked=True", output.After("inspect HallDoor"));
+        Assert.Contains("IsLocked=False", output.After("inspect LockedDoor"));
         Assert.Contains("active True", output.After("inspect CH_Outsider(Clone)"));
         Assert.Contains("currentState=ROAM", output.After("inspect CH_Outsider(Clone)"));
         Assert.Contains("\"SEARCHING_THE_HOUSE\": event:/Ambience/SEARCHING_THE_HOUSE stopped", output.After("inspect AudioManager(Singleton)"));
