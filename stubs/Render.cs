@@ -39,7 +39,7 @@ namespace UnityEngine
         public bool released;
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture { width = width, height = height, name = "Temporary" };
         public static void ReleaseTemporary(RenderTexture temp) => temp.released = true;
-        public override string ToString() => $"{name} {width}x{height} blit from {blitSource} with {blitMaterial} pass {blitPass}";
+        public override string ToString() => $"{name} {width}x{height}" + (blitMaterial == null ? "" : $" blit from {blitSource} with {blitMaterial} pass {blitPass}") + (released ? " released" : "");
     }
 
     public static class Graphics
