@@ -321,7 +321,7 @@ namespace UnityEngine
         }
 
         static bool Serializable(Type t) =>
-            t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsSerializable
+            t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false)
             || (t.IsArray && Serializable(t.GetElementType())) || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]));
 
         static object CopyValue(object v, Dictionary<object, object> map)

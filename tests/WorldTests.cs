@@ -59,13 +59,13 @@ public class WorldTests
     }
 
     [Fact]
-    public void SavesAreWrittenReadBackAndListed()
+    public async System.Threading.Tasks.Task SavesAreWrittenReadBackAndListed()
     {
         string dir = Path.Combine(Path.GetTempPath(), "saves-" + Path.GetRandomFileName());
-        DataHandler.WriteToJson(new SaveData { KeysInInventory = new List<int> { 7, 3 } }, dir, "slot1.json").Wait();
+        await DataHandler.WriteToJson(new SaveData { KeysInInventory = new List<int> { 7, 3 } }, dir, "slot1.json");
         Assert.Equal("{\"KeysInInventory\":[7,3]}", File.ReadAllText(Path.Combine(dir, "slot1.json")));
-        Assert.Equal(new List<int> { 7, 3 }, DataHandler.LoadObjectFromJson<SaveData>(Path.Combine(dir, "slot1.json")).Result.KeysInInventory);
-        Assert.Null(DataHandler.LoadObjectFromJson<SaveData>(Path.Combine(dir, "missing.json")).Result.KeysInInventory);
+        Assert.Equal(new List<int> { 7, 3 }, (await DataHandler.LoadObjectFromJson<SaveData>(Path.Combine(dir, "slot1.json"))).KeysInInventory);
+        Assert.Null((await DataHandler.LoadObjectFromJson<SaveData>(Path.Combine(dir, "missing.json"))).KeysInInventory);
         Assert.Equal(new List<string> { "slot1" }, DataHandler.GetFileNamesFromLocation(dir, "*.json"));
         new DirectoryInfo(dir).Attributes = FileAttributes.Normal;
         Directory.Delete(dir, true);
