@@ -230,10 +230,22 @@ public static class Scenes
         foreach (var (name, position) in new[] { ("Waypoint0", new Vector3(0, 0, 14)), ("Waypoint1", new Vector3(0, 0, 5)), ("Waypoint2", new Vector3(4, 0, 20)) })
             Make(name, null, position).tag = "Waypoint";
         Add<MonsterRoomTrigger>(Box(Make("HubRoom", null, new Vector3(0, 2.9f, 0)), new Vector3(20, 0.6f, 19.8f), true), r => r.DoorIdsForThisRoom = new List<int> { 3, 7 });
-        Add<MonsterRoomTrigger>(Box(Make("HallRoom", null, new Vector3(0, 2.9f, 20)), new Vector3(20, 0.6f, 19.8f), true), r => { r.DoorIdsForThisRoom = new List<int> { 3 }; r.MonsterDeathRoom = 1; });
+        // The hall is the death room three times over: each death swaps in its next room trigger.
+        var hallRooms = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            int deathRoom = i + 1;
+            hallRooms[i] = Make("HallRoom" + deathRoom, null, new Vector3(0, 2.9f, 20));
+            Add<MonsterRoomTrigger>(Box(hallRooms[i], new Vector3(20, 0.6f, 19.8f), true), r => { r.DoorIdsForThisRoom = new List<int> { 3 }; r.MonsterDeathRoom = deathRoom; });
+            hallRooms[i].SetActive(i == 0);
+        }
         var blood = Make("HallBlood", null, new Vector3(2, 0.01f, 16));
+        var candles = Make("HallCandles", null, new Vector3(-2, 0.01f, 16));
         blood.SetActive(false);
-        Trigger("HallProps", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_I_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { blood }; });
+        candles.SetActive(false);
+        Trigger("HallProps1", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_I_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { blood, hallRooms[0], hallRooms[1] }; });
+        Trigger("HallProps2", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_II_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { hallRooms[1], hallRooms[2] }; });
+        Trigger("HallProps3", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_III_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { candles }; });
         var outsiderSpawn = Make("OutsiderSpawn", null, new Vector3(0, 0, 20));
         var soldier = Make("Soldier", null, new Vector3(0, 0, 40));
         soldier.transform.localRotation = Quaternion.Euler(0, 180, 0);

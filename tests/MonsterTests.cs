@@ -56,16 +56,24 @@ public class MonsterTests
     }
 
     [Fact]
-    public void ShuttingTheDeathRoomDoorTogglesItsObjectsAfterFourSeconds()
+    public void ShuttingTheDeathRoomDoorTogglesItsObjectsAfterFourSecondsAndTheThirdTimeSendsTheOutsiderAway()
     {
-        string output = Host.Run(Play.ToHallDoor + "frames 450; axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; axis Interact 1; frames 2; axis Mouse Y -0.3; frames 14; " +
-            "inspect HallDoor; axis Mouse Y 0.3; frames 14; axis Mouse Y 0; axis Interact 0; frames 60; inspect HallDoor; frames 170; inspect HallBlood; frames 10; inspect HallBlood");
+        // The door is pushed past the peeking angle, pulled back and let go: it shuts itself.
+        const string cycle = "axis Interact 1; frames 2; axis Mouse Y -0.3; frames 14; inspect HallDoor; axis Mouse Y 0.3; frames 14; axis Mouse Y 0; axis Interact 0; frames 60; inspect HallDoor; ";
+        string output = Host.Run(Play.ToHallDoor + "frames 450; axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; " + cycle + "frames 170; inspect HallBlood; frames 10; inspect HallBlood; frames 2; inspect CH_Outsider(Clone); " +
+            cycle + "frames 250; " + cycle + "frames 250; inspect HallCandles; inspect CH_Outsider(Clone)");
         Assert.Contains("IsClosed=False", output.After("inspect HallDoor"));
         Assert.Contains("IsClosed=True", output.After("inspect HallDoor", 2));
         Assert.Contains("Check death room", output.After("frames 14", 2));
         Assert.Contains("active False", output.After("inspect HallBlood"));
         Assert.Contains("Trigger custom event", output.After("frames 10"));
         Assert.Contains("active True", output.After("inspect HallBlood", 2));
+        // The hall's next room trigger came in with the blood: the outsider is now in death room 2.
+        Assert.Contains("deathRoom=2 ", output.After("inspect CH_Outsider(Clone)"));
+        Assert.Contains("turn=2", output.After("inspect CH_Outsider(Clone)"));
+        Assert.Equal(3, output.Count("Check death room"));
+        Assert.Contains("active True", output.After("inspect HallCandles"));
+        Assert.Contains("active False", output.After("inspect CH_Outsider(Clone)", 2));
     }
 
     static readonly string IntoTheHall = Play.NewGame + Play.Walk(90) + Play.PushDoor + Play.Walk(25);
