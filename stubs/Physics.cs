@@ -21,7 +21,7 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled { get => enabledValue; set => enabledValue = value; }
+        public bool enabled { get => enabledValue; set { enabledValue = value; Runtime.version++; } }
         protected abstract Vector3 LocalHalfSize { get; }
         public Vector3 center;
 
@@ -108,7 +108,17 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<Collider> All() => Runtime.AllObjects().SelectMany(g => g.Live.OfType<Collider>()).Where(c => c.Usable).ToList();
+        static int collidersVersion = -1;
+        static List<Collider> colliders;
+        static List<Collider> All()
+        {
+            if (collidersVersion != Runtime.version)
+            {
+                colliders = Runtime.AllObjects().SelectMany(g => g.Live.OfType<Collider>()).Where(c => c.Usable).ToList();
+                collidersVersion = Runtime.version;
+            }
+            return colliders;
+        }
 
         public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance)
@@ -167,15 +177,15 @@ namespace UnityEngine
                 if (body.useGravity) body.velocity += gravity * dt;
                 body.transform.position += body.velocity * dt;
             }
-            var colliders = All();
+            var colliders = All().Select(c => (collider: c, bounds: c.bounds, body: c.attachedRigidbody)).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    Collider a = colliders[i], b = colliders[j];
-                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
-                    if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
-                    if (!a.bounds.Intersects(b.bounds)) continue;
+                    Collider a = colliders[i].collider, b = colliders[j].collider;
+                    Rigidbody bodyA = colliders[i].body, bodyB = colliders[j].body;
+                    if (bodyA == null && bodyB == null || bodyA != null && bodyA == bodyB) continue;
+                    if (!colliders[i].bounds.Intersects(colliders[j].bounds)) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
                     if (a.isTrigger || b.isTrigger)

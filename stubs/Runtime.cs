@@ -42,12 +42,14 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
+            version++;
             go.sceneData = assetDepth > 0 ? null : building ?? scenes.FirstOrDefault() ?? dontDestroy;
             go.sceneData?.roots.Add(go);
         }
 
         internal static void Detach(GameObject go)
         {
+            version++;
             go.sceneData?.roots.Remove(go);
             go.transform.parent?.children.Remove(go.transform);
         }
@@ -55,6 +57,7 @@ namespace UnityEngine
         internal static void MoveToScene(GameObject go, SceneData scene)
         {
             if (go == null || go.transform.parent != null) return;
+            version++;
             go.sceneData?.roots.Remove(go);
             go.sceneData = scene;
             scene.roots.Add(go);
@@ -70,6 +73,7 @@ namespace UnityEngine
             if (mode == LoadSceneMode.Single) foreach (var s in scenes) sceneOps.Add((false, s, mode));
             var data = new SceneData { name = name, handle = ++handles };
             scenes.Add(data);
+            version++;
             sceneOps.Add((true, data, mode));
             return new AsyncOperation();
         }
@@ -97,27 +101,44 @@ namespace UnityEngine
                 {
                     foreach (var root in data.roots.ToList()) DestroyNow(root);
                     scenes.Remove(data);
+                    version++;
                     SceneManager.OnUnloaded(new Scene(data));
                 }
             }
         }
 
-        internal static IEnumerable<GameObject> Tree(GameObject go, bool skipInactiveChildren = false)
+        internal static List<GameObject> Tree(GameObject go, bool skipInactiveChildren = false, List<GameObject> into = null)
         {
-            yield return go;
-            foreach (var c in go.transform.children.ToList())
-                if (!c.destroyed && (!skipInactiveChildren || c.gameObject.activeSelf))
-                    foreach (var g in Tree(c.gameObject, skipInactiveChildren)) yield return g;
+            into ??= new List<GameObject>();
+            into.Add(go);
+            foreach (var c in go.transform.children)
+                if (!c.destroyed && (!skipInactiveChildren || c.gameObject.activeSelf)) Tree(c.gameObject, skipInactiveChildren, into);
+            return into;
         }
 
-        internal static IEnumerable<GameObject> AllObjects() =>
-            new[] { dontDestroy }.Concat(scenes).SelectMany(s => s.roots.ToList()).Where(r => !r.destroyed).SelectMany(r => Tree(r));
+        /// <summary>Counts changes to what exists and what is active, so lists of objects are made again only after one.</summary>
+        internal static int version;
+        static int allVersion = -1;
+        static List<GameObject> all;
+
+        internal static List<GameObject> AllObjects()
+        {
+            if (allVersion == version) return all;
+            all = new List<GameObject>();
+            foreach (var scene in new[] { dontDestroy }.Concat(scenes))
+                foreach (var root in scene.roots)
+                    if (!root.destroyed) Tree(root, false, all);
+            allVersion = version;
+            return all;
+        }
 
         internal static IEnumerable<Object> Find(Type type) => type == typeof(GameObject)
             ? AllObjects().Where(g => g.activeInHierarchy)
             : AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Live).Where(type.IsInstanceOfType);
 
-        static int Order(Component c) => c.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
+        static int Order(Component c) => orders.TryGetValue(c.GetType(), out int o) ? o
+            : orders[c.GetType()] = c.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
 
         internal static List<MonoBehaviour> Behaviours() =>
             AllObjects().SelectMany(g => g.Live.OfType<MonoBehaviour>()).Where(m => m.live).OrderBy(Order).ToList();
@@ -125,8 +146,9 @@ namespace UnityEngine
         /// <summary>Brings Awake, OnEnable and OnDisable up to date with the objects' active and enabled state.</summary>
         internal static void Refresh(GameObject go, bool recursive)
         {
+            version++;
             if (building != null || !go.inWorld) return;
-            foreach (var g in recursive ? Tree(go).ToList() : new List<GameObject> { go })
+            foreach (var g in recursive ? Tree(go) : new List<GameObject> { go })
                 foreach (var mb in g.Live.OfType<MonoBehaviour>().OrderBy(Order).ToList())
                 {
                     bool active = g.activeInHierarchy && !mb.destroyed;
@@ -238,6 +260,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
+            version++;
             if (o is Component c)
             {
                 if (c is MonoBehaviour mb) { if (mb.live) { mb.live = false; Send(mb, "OnDisable"); } if (mb.awoken) Send(mb, "OnDestroy"); }
@@ -245,7 +268,7 @@ namespace UnityEngine
                 return;
             }
             var go = (GameObject)o;
-            var tree = Tree(go).ToList();
+            var tree = Tree(go);
             foreach (var mb in tree.SelectMany(g => g.Live.OfType<MonoBehaviour>()).ToList())
                 if (mb.live) { mb.live = false; Send(mb, "OnDisable"); }
             foreach (var mb in tree.SelectMany(g => g.Live.OfType<MonoBehaviour>()).ToList())
@@ -262,8 +285,7 @@ namespace UnityEngine
             void Clone(GameObject from, Transform parent)
             {
                 var to = new GameObject(from.name) { tag = from.tag, layer = from.layer, hideFlags = from.hideFlags };
-                if (parent != null) { Detach(to); to.transform.SetParent(parent, false); }
-                else Detach(to);
+                if (parent != null) to.transform.SetParent(parent, false);
                 map[from] = to;
                 map[from.transform] = to.transform;
                 foreach (var c in from.components.Skip(1).Where(c => !c.destroyed))
