@@ -13,8 +13,8 @@ public static class Scenes
         Runtime.RegisterScene("Intro", () => Cutscene("Intro", "IntroFade"));
         Runtime.RegisterScene("Outro", () => Cutscene("Outro", "OutroFade"));
         Runtime.RegisterScene("House", House);
-        Runtime.RegisterScene("Cellar", () => Box(Make("CellarCrate", null, new Vector3(20, 0.5f, -20)), Vector3.one));
-        Runtime.RegisterScene("Attic", () => Box(Make("AtticChest", null, new Vector3(20, 0.5f, 20)), Vector3.one));
+        Runtime.RegisterScene("Cellar", () => Box(Make("CellarCrate", Props("Cellar"), new Vector3(20, 0.5f, -20)), Vector3.one));
+        Runtime.RegisterScene("Attic", () => Box(Make("AtticChest", Props("Attic"), new Vector3(20, 0.5f, 20)), Vector3.one));
         AssetBundle.Register("monsters", Runtime.Asset(Outsider), Runtime.Asset(OldLady));
     }
 
@@ -25,6 +25,9 @@ public static class Scenes
         go.transform.localPosition = position;
         return go;
     }
+
+    /// <summary>A level's root with its props group.</summary>
+    static Transform Props(string level) => Make("Props", Make(level, null, Vector3.zero).transform, Vector3.zero).transform;
 
     static T Add<T>(GameObject go, Action<T> set = null) where T : Component
     {
@@ -122,7 +125,7 @@ public static class Scenes
     static GameObject Outsider()
     {
         var go = Make("CH_Outsider", null, Vector3.zero);
-        Add<NavMeshAgent>(go, a => a.speed = 2f);
+        Add<NavMeshAgent>(go, a => { a.speed = 2f; a.autoTraverseOffMeshLink = false; });
         Add<Animator>(go);
         Add<CapsuleCollider>(go, c => { c.height = 2.8f; c.center = new Vector3(0, 1.4f, 0); });
         Add<Rigidbody>(go, r => r.isKinematic = true);
@@ -150,55 +153,67 @@ public static class Scenes
     }
 
     // ---------------------------------------------------------------- the house
-    static GameObject Trigger(string name, Vector3 position, Action<InteractableObject> set, Vector3? size = null)
+    /// <summary>A volume made to be walked into: on the built-in Ignore Raycast layer, so the view ray passes it.</summary>
+    static GameObject WalkIn(GameObject go, Vector3 size)
     {
-        var go = Box(Make(name, null, position), size ?? new Vector3(0.8f, 0.15f, 0.8f), true);
+        Box(go, size, true).layer = LayerMask.NameToLayer("Ignore Raycast");
+        return go;
+    }
+
+    static GameObject Trigger(string name, Transform parent, Vector3 position, Action<InteractableObject> set, Vector3? size = null)
+    {
+        var go = WalkIn(Make(name, parent, position), size ?? new Vector3(0.8f, 0.15f, 0.8f));
         Add(go, set);
         return go;
     }
 
-    static Door Door(string name, Vector3 position, float yaw, int id, bool locked)
+    static Door Door(string name, Transform parent, Vector3 position, float yaw, int id, bool locked)
     {
-        var root = Box(Make(name, null, position), new Vector3(1.2f, 0.3f, 0.3f), true, new Vector3(0.6f, 0.25f, 0));
+        var root = Box(Make(name, parent, position), new Vector3(1.2f, 0.3f, 0.3f), true, new Vector3(0.6f, 0.25f, 0));
         root.transform.localRotation = Quaternion.Euler(0, yaw, 0);
         root.tag = "Door";
         var door = Add<Door>(root, d => { d.ObjectID = id; d.IsLocked = locked; });
         var panel = Visible(Box(Make("Door", Make("Hinge", root.transform, Vector3.zero).transform, new Vector3(0.6f, 1.05f, 0)), new Vector3(1.2f, 2.1f, 0.1f)), "Wood");
         panel.tag = "Door";
-        Add<Rigidbody>(panel, r => r.isKinematic = true);
+        // A door reporting its hits: a non-kinematic body that only its hinge moves.
+        Add<Rigidbody>(panel, r => r.useGravity = false);
         Add<PhysicsObject>(panel);
         Add<InteractableObject>(panel, i => { i.Type = INTERACTABLE_OBJECT_TYPE.DOOR; i.ObjectID = id; i.HighlightOnMouseOver = true; });
         return door;
     }
 
-    static void Link(string name, Vector3 from, Vector3 to)
+    static void Link(string name, Transform parent, Vector3 from, Vector3 to)
     {
-        var a = Make(name + "A", null, from);
-        var b = Make(name + "B", null, to);
+        var a = Make(name + "A", parent, from);
+        var b = Make(name + "B", parent, to);
         Add<OffMeshLink>(a, l => { l.startTransform = a.transform; l.endTransform = b.transform; });
         Add<OffMeshLink>(b, l => { l.startTransform = b.transform; l.endTransform = a.transform; });
         Add<MonsterRoomTrigger>(a);
         Add<MonsterRoomTrigger>(b);
     }
 
-    static void Wall(string name, Vector3 center, Vector3 size)
+    static void Wall(string name, Transform parent, Vector3 center, Vector3 size)
     {
-        Visible(Box(Make(name, null, center), size), "Plaster").tag = "Environment";
+        Visible(Box(Make(name, parent, center), size), "Plaster").tag = "Environment";
     }
 
+    /// <summary>The house as a level scene holds it: its objects grouped under House, each at least two levels down.</summary>
     static void House()
     {
-        var floor = Visible(Box(Make("Floor", null, new Vector3(0, -0.5f, 0)), new Vector3(60, 1, 60)), "Planks");
+        var house = Make("House", null, Vector3.zero).transform;
+        Transform Group(string name) => Make(name, house, Vector3.zero).transform;
+        Transform structure = Group("Structure"), doors = Group("Doors"), rooms = Group("Rooms"), props = Group("Props"), triggers = Group("Triggers"), points = Group("Points");
+        var floor = Visible(Box(Make("Floor", structure, new Vector3(0, -0.5f, 0)), new Vector3(60, 1, 60)), "Planks");
         Add<NavMeshSourceTag>(floor);
-        Add<NavMeshSourceTag>(Add<Terrain>(Make("Garden", null, new Vector3(0, -0.5f, -40)), t => t.terrainData = new TerrainData { name = "GardenData" }).gameObject);
-        Wall("WallWest", new Vector3(-5.5f, 1.5f, 0), new Vector3(1, 3, 20));
-        Wall("WallNorthLeft", new Vector3(-10.3f, 1.5f, 10), new Vector3(19.4f, 3, 0.2f));
-        Wall("WallNorthRight", new Vector3(10.3f, 1.5f, 10), new Vector3(19.4f, 3, 0.2f));
-        Wall("WallEastLeft", new Vector3(6, 1.5f, -5.3f), new Vector3(0.2f, 3, 9.4f));
-        Wall("WallEastRight", new Vector3(6, 1.5f, 5.3f), new Vector3(0.2f, 3, 9.4f));
-        Wall("WallEastTop", new Vector3(6, 2.55f, 0), new Vector3(0.2f, 0.9f, 1.2f));
-        Wall("WallNorthTop", new Vector3(0, 2.55f, 10), new Vector3(1.2f, 0.9f, 0.2f));
-        Visible(Box(Make("Ceiling", null, new Vector3(0, 1.675f, -5)), new Vector3(3, 0.45f, 4)), "Plaster");
+        Add<NavMeshSourceTag>(Add<Terrain>(Make("Garden", structure, new Vector3(0, -0.5f, -40)), t => t.terrainData = new TerrainData { name = "GardenData" }).gameObject);
+        Wall("WallWest", structure, new Vector3(-5.5f, 1.5f, 0), new Vector3(1, 3, 20));
+        Wall("WallNorthLeft", structure, new Vector3(-10.3f, 1.5f, 10), new Vector3(19.4f, 3, 0.2f));
+        Wall("WallNorthRight", structure, new Vector3(10.3f, 1.5f, 10), new Vector3(19.4f, 3, 0.2f));
+        Wall("WallEastLeft", structure, new Vector3(6, 1.5f, -5.3f), new Vector3(0.2f, 3, 9.4f));
+        Wall("WallEastRight", structure, new Vector3(6, 1.5f, 5.3f), new Vector3(0.2f, 3, 9.4f));
+        Wall("WallEastTop", structure, new Vector3(6, 2.55f, 0), new Vector3(0.2f, 0.9f, 1.2f));
+        Wall("WallNorthTop", structure, new Vector3(0, 2.55f, 10), new Vector3(1.2f, 0.9f, 0.2f));
+        Visible(Box(Make("Ceiling", structure, new Vector3(0, 1.675f, -5)), new Vector3(3, 0.45f, 4)), "Plaster");
 
         // The player: capsule on the floor, camera at eye height, flashlight in hand.
         var player = Make("Player", null, new Vector3(0, 1, 0));
@@ -212,41 +227,43 @@ public static class Scenes
         Make("Flashlight", camera.transform, new Vector3(0.3f, -0.2f, 0.2f), typeof(Light));
 
         // West: the note on the wall; east: the key, the locked door and the closet with the ending.
-        var respawn = Make("RespawnPoint", null, Vector3.zero);
-        Add<InteractableObject>(Visible(Box(Make("Note", null, new Vector3(-4.98f, 1.5f, 0)), new Vector3(0.04f, 0.4f, 0.3f)), "Paper"), i =>
+        var respawn = Make("RespawnPoint", points, Vector3.zero);
+        Add<InteractableObject>(Visible(Box(Make("Note", props, new Vector3(-4.98f, 1.5f, 0)), new Vector3(0.04f, 0.4f, 0.3f)), "Paper"), i =>
         {
             i.Type = INTERACTABLE_OBJECT_TYPE.NOTE; i.ObjectID = 1; i.HighlightOnMouseOver = true; i.IsCheckpoint = true; i.PlayerRespawnPoint = respawn.transform;
         });
-        Add<InteractableObject>(Visible(Box(Make("Key", null, new Vector3(3, 1.5f, 0)), new Vector3(0.3f, 0.3f, 0.3f)), "Brass"), i =>
+        Add<InteractableObject>(Visible(Box(Make("Key", props, new Vector3(3, 1.5f, 0)), new Vector3(0.3f, 0.3f, 0.3f)), "Brass"), i =>
         {
             i.Type = INTERACTABLE_OBJECT_TYPE.KEY; i.ObjectID = 7; i.HighlightOnMouseOver = true;
         });
-        var lockedDoor = Door("LockedDoor", new Vector3(6, 0, -0.6f), -90, 7, true);
-        Trigger("Ending", new Vector3(8, 0.075f, 0), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Outro" }; i.RoomsToBeUnloaded = new List<string> { "House", "Cellar", "Attic" }; }, new Vector3(0.4f, 0.15f, 2));
+        var lockedDoor = Door("LockedDoor", doors, new Vector3(6, 0, -0.6f), -90, 7, true);
+        Trigger("Ending", triggers, new Vector3(8, 0.075f, 0), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Outro" }; i.RoomsToBeUnloaded = new List<string> { "House", "Cellar", "Attic" }; }, new Vector3(0.4f, 0.15f, 2));
 
         // North: the hall door with its off-mesh link, the hall beyond.
-        Door("HallDoor", new Vector3(-0.6f, 0, 10), 0, 3, false);
-        Link("HallLink", new Vector3(0, 0, 9), new Vector3(0, 0, 11));
+        Door("HallDoor", doors, new Vector3(-0.6f, 0, 10), 0, 3, false);
+        Link("HallLink", rooms, new Vector3(0, 0, 9), new Vector3(0, 0, 11));
+        // A cupboard beside the hall door on the hub's side, where the door swung south runs into it.
+        Visible(Box(Make("Cupboard", props, new Vector3(-1, 1, 8.6f)), new Vector3(1, 2, 0.6f)), "Wood").tag = "Environment";
         foreach (var (name, position) in new[] { ("Waypoint0", new Vector3(0, 0, 14)), ("Waypoint1", new Vector3(0, 0, 5)), ("Waypoint2", new Vector3(4, 0, 20)) })
-            Make(name, null, position).tag = "Waypoint";
-        Add<MonsterRoomTrigger>(Box(Make("HubRoom", null, new Vector3(0, 2.9f, 0)), new Vector3(20, 0.6f, 19.8f), true), r => r.DoorIdsForThisRoom = new List<int> { 3, 7 });
+            Make(name, points, position).tag = "Waypoint";
+        Add<MonsterRoomTrigger>(Box(Make("HubRoom", rooms, new Vector3(0, 2.9f, 0)), new Vector3(20, 0.6f, 19.8f), true), r => r.DoorIdsForThisRoom = new List<int> { 3, 7 });
         // The hall is the death room three times over: each death swaps in its next room trigger.
         var hallRooms = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
             int deathRoom = i + 1;
-            hallRooms[i] = Make("HallRoom" + deathRoom, null, new Vector3(0, 2.9f, 20));
+            hallRooms[i] = Make("HallRoom" + deathRoom, rooms, new Vector3(0, 2.9f, 20));
             Add<MonsterRoomTrigger>(Box(hallRooms[i], new Vector3(20, 0.6f, 19.8f), true), r => { r.DoorIdsForThisRoom = new List<int> { 3 }; r.MonsterDeathRoom = deathRoom; });
             hallRooms[i].SetActive(i == 0);
         }
-        var blood = Make("HallBlood", null, new Vector3(2, 0.01f, 16));
-        var candles = Make("HallCandles", null, new Vector3(-2, 0.01f, 16));
+        var blood = Make("HallBlood", props, new Vector3(2, 0.01f, 16));
+        var candles = Make("HallCandles", props, new Vector3(-2, 0.01f, 16));
         blood.SetActive(false);
         candles.SetActive(false);
-        Trigger("HallProps1", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_I_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { blood, hallRooms[0], hallRooms[1] }; });
-        Trigger("HallProps2", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_II_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { hallRooms[1], hallRooms[2] }; });
-        Trigger("HallProps3", new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_III_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { candles }; });
-        var outsiderSpawn = Make("OutsiderSpawn", null, new Vector3(0, 0, 20));
+        Trigger("HallProps1", triggers, new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_I_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { blood, hallRooms[0], hallRooms[1] }; });
+        Trigger("HallProps2", triggers, new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_II_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { hallRooms[1], hallRooms[2] }; });
+        Trigger("HallProps3", triggers, new Vector3(10, 5, 20), i => { i.ListenCustomEvent = true; i.CustomEvent = EVENT.TOGGLE_DEATH_ROOM_III_OBJECTS; i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { candles }; });
+        var outsiderSpawn = Make("OutsiderSpawn", points, new Vector3(0, 0, 20));
         var soldier = Make("Soldier", null, new Vector3(0, 0, 40));
         soldier.transform.localRotation = Quaternion.Euler(0, 180, 0);
         Add<NavMeshAgent>(soldier, a => a.speed = 1f);
@@ -272,45 +289,45 @@ public static class Scenes
         footprints.SetActive(false);
 
         // Trigger objects, pads on the floor that the player steps on: south-west for the house's changes.
-        var lights = Make("Lights", null, new Vector3(0, 2.9f, 0));
+        var lights = Make("Lights", props, new Vector3(0, 2.9f, 0));
         Add<LightSwitcher>(lights);
         Make("Lamp1", lights.transform, new Vector3(-2, 0, 0), typeof(Light));
         Make("Lamp2", lights.transform, new Vector3(2, 0, 0), typeof(Light));
         Make("Switch", lights.transform, Vector3.zero);
-        var vase = Make("Vase", null, new Vector3(-3, 0.5f, 3));
+        var vase = Make("Vase", props, new Vector3(-3, 0.5f, 3));
         Make("Flowers", vase.transform, new Vector3(0, 0.5f, 0));
-        var painting = Make("Painting", null, new Vector3(-3, 2, 3));
+        var painting = Make("Painting", props, new Vector3(-3, 2, 3));
         painting.SetActive(false);
-        Trigger("LightsTrigger", new Vector3(-1.2f, 0.075f, -1.2f), i => i.WillToggleLights = true);
-        Trigger("ToggleTrigger", new Vector3(-1.9f, 0.075f, -1.9f), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { vase, painting }; });
-        Trigger("LockTrigger", new Vector3(-2.6f, 0.075f, -2.6f), i => { i.CanToggleDoorLock = true; i.DoorsToBeToggled = new List<Door> { lockedDoor }; });
-        Trigger("LayoutTrigger", new Vector3(-3.3f, 0.075f, -3.3f), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Attic" }; i.RoomsToBeUnloaded = new List<string> { "Cellar" }; });
-        Trigger("MonsterTrigger", new Vector3(-4.0f, 0.075f, -4.0f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
-        Trigger("AmbienceTrigger", new Vector3(-4.7f, 0.075f, -4.7f), i => { i.CanPlayAudioEvent = true; i.StopOtherAmbienceTracks = true; i.EventPath = "event:/Ambience/HOUSE_CHANGED"; });
+        Trigger("LightsTrigger", triggers, new Vector3(-1.2f, 0.075f, -1.2f), i => i.WillToggleLights = true);
+        Trigger("ToggleTrigger", triggers, new Vector3(-1.9f, 0.075f, -1.9f), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { vase, painting }; });
+        Trigger("LockTrigger", triggers, new Vector3(-2.6f, 0.075f, -2.6f), i => { i.CanToggleDoorLock = true; i.DoorsToBeToggled = new List<Door> { lockedDoor }; });
+        Trigger("LayoutTrigger", triggers, new Vector3(-3.3f, 0.075f, -3.3f), i => { i.CanChangeLayout = true; i.RoomsToBeLoaded = new List<string> { "Attic" }; i.RoomsToBeUnloaded = new List<string> { "Cellar" }; });
+        Trigger("MonsterTrigger", triggers, new Vector3(-4.0f, 0.075f, -4.0f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
+        Trigger("AmbienceTrigger", triggers, new Vector3(-4.7f, 0.075f, -4.7f), i => { i.CanPlayAudioEvent = true; i.StopOtherAmbienceTracks = true; i.EventPath = "event:/Ambience/HOUSE_CHANGED"; });
         // South: the old lady rings ahead; south-east: the monsters are moved and sent away.
-        var oldLadySpawn = Make("OldLadySpawn", null, new Vector3(0, 0, -8));
-        Trigger("OldLadyTrigger", new Vector3(0, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = oldLadySpawn; });
-        var farAway = Make("FarAway", null, new Vector3(0, 0, 25));
-        Trigger("MoveTrigger", new Vector3(1.2f, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.MOVE; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = farAway; });
-        Trigger("DisableTrigger", new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = farAway; });
+        var oldLadySpawn = Make("OldLadySpawn", points, new Vector3(0, 0, -8));
+        Trigger("OldLadyTrigger", triggers, new Vector3(0, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = oldLadySpawn; });
+        var farAway = Make("FarAway", points, new Vector3(0, 0, 25));
+        Trigger("MoveTrigger", triggers, new Vector3(1.2f, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.MOVE; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = farAway; });
+        Trigger("DisableTrigger", triggers, new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = farAway; });
         // South: the footprint monster is let loose in the hall; north, off the way to the hall door: the outsider comes.
-        Trigger("HallTrigger", new Vector3(-1.5f, 0.075f, 6), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
-        Trigger("FootprintTrigger", new Vector3(0, 0.075f, -2), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });
+        Trigger("HallTrigger", triggers, new Vector3(-1.5f, 0.075f, 6), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
+        Trigger("FootprintTrigger", triggers, new Vector3(0, 0.075f, -2), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });
 
         // Audio zones: the house's ambience where the player starts, a one-shot creak east, its intensity west.
-        Add<AudioEventTrigger>(Box(Make("HouseAmbience", null, new Vector3(0, 0.075f, 0)), new Vector3(1.2f, 0.15f, 1.2f), true), a => a.audioEventToPlay = "event:/Ambience/SEARCHING_THE_HOUSE");
-        Add<AudioEventTrigger>(Box(Make("Creak", null, new Vector3(1.6f, 0.075f, 0)), new Vector3(0.4f, 0.15f, 2), true), a => { a.audioEventToPlay = "event:/SFX/Environment/FLOOR_CREAK"; a.IsOneShot = true; });
-        Add<AudioEventTrigger>(Box(Make("AmbienceIntensity", null, new Vector3(-2.2f, 0.075f, 0)), new Vector3(0.4f, 0.15f, 2), true), a =>
+        Add<AudioEventTrigger>(WalkIn(Make("HouseAmbience", triggers, new Vector3(0, 0.075f, 0)), new Vector3(1.2f, 0.15f, 1.2f)), a => a.audioEventToPlay = "event:/Ambience/SEARCHING_THE_HOUSE");
+        Add<AudioEventTrigger>(WalkIn(Make("Creak", triggers, new Vector3(1.6f, 0.075f, 0)), new Vector3(0.4f, 0.15f, 2)), a => { a.audioEventToPlay = "event:/SFX/Environment/FLOOR_CREAK"; a.IsOneShot = true; });
+        Add<AudioEventTrigger>(WalkIn(Make("AmbienceIntensity", triggers, new Vector3(-2.2f, 0.075f, 0)), new Vector3(0.4f, 0.15f, 2)), a =>
         {
             a.setAudioParameter = true; a.parameterEventName = "SEARCHING_THE_HOUSE"; a.audioParameter = "Intensity"; a.audioParameterValue = 1;
         });
 
         // The window south-east, with its broken copy.
         var broken = Runtime.Asset(BrokenWindow);
-        Add<BreakableWindow>(Visible(Box(Make("Window", null, new Vector3(2.8f, 1.8f, -2.8f)), new Vector3(0.8f, 1, 0.8f), true), "Glass"), w => { w.BrokenMedium = broken; w.BrokenLarge = broken; });
+        Add<BreakableWindow>(Visible(WalkIn(Make("Window", triggers, new Vector3(2.8f, 1.8f, -2.8f)), new Vector3(0.8f, 1, 0.8f)), "Glass"), w => { w.BrokenMedium = broken; w.BrokenLarge = broken; });
 
         // The room's layouts and materials, the nav-mesh updater, the effects.
-        var room = Make("Room", null, Vector3.zero);
+        var room = Make("Room", house, Vector3.zero);
         var layouts = new GameObject[4];
         foreach (var (i, name) in new[] { (0, "Layout90s"), (1, "LayoutInbetweens"), (2, "LayoutTwenties") })
         {
@@ -319,9 +336,9 @@ public static class Scenes
         }
         Material[] Materials(string kind) => new[] { new Material(Shader.Find("Standard")) { name = kind + "90s" }, new Material(Shader.Find("Standard")) { name = kind + "Inbetweens" }, null, null };
         Add<Room>(room, r => { r.Layouts = layouts; r.CeilingMaterials = Materials("Ceiling"); r.WallMaterials = Materials("Wall"); r.FloorMaterials = Materials("Floor"); });
-        Add<NavMeshUpdater>(Make("NavMeshUpdater", null, new Vector3(0, 0, -20)), u => u.floorTile = Runtime.Asset(() => Visible(Box(Make("FloorTile", null, Vector3.zero), new Vector3(2, 0.1f, 2)), "Planks")));
-        Add<EmissiveOscillator>(Visible(Make("Lamp", null, new Vector3(3, 2.8f, 3)), "LampGlow"));
-        var tornado = Make("BugTornado", null, new Vector3(-3, 1, 6));
+        Add<NavMeshUpdater>(Make("NavMeshUpdater", house, new Vector3(0, 0, -20)), u => u.floorTile = Runtime.Asset(() => Visible(Box(Make("FloorTile", null, Vector3.zero), new Vector3(2, 0.1f, 2)), "Planks")));
+        Add<EmissiveOscillator>(Visible(Make("Lamp", props, new Vector3(3, 2.8f, 3)), "LampGlow"));
+        var tornado = Make("BugTornado", props, new Vector3(-3, 1, 6));
         Add<RotateBugTornado>(tornado, r => { r.rotateAxis = RotateBugTornado.axisList.y; r.rotateSpeed = 45; });
         Add<IgnoreParentRotation>(Make("Sign", tornado.transform, new Vector3(0, 1, 0)));
     }

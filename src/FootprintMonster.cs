@@ -112,9 +112,9 @@ public class FootprintMonster : Monster
             }
             else if (hit.transform.CompareTag("Door"))
             {
-                // The door root carries InteractableObject. A hit without it is a child part, so
-                // the Door is read from the parent.
-                if (hit.transform.GetComponent<InteractableObject>() != null)
+                // The door root carries the Door. A hit without it is the panel under the hinge, so
+                // the Door is read two levels up.
+                if (hit.transform.GetComponent<Door>() != null)
                 {
                     if(hit.transform.GetComponent<Door>().IsClosed) // raycast hits the actual door
                     {
@@ -126,14 +126,14 @@ public class FootprintMonster : Monster
                 }
                 else // raycast hits the slide door of the actual door which we can see from the front
                 {
-                    if (hit.transform.parent.GetComponent<Door>().IsClosed)
+                    if (hit.transform.parent.parent.GetComponent<Door>().IsClosed)
                     {
                         navMeshAgent.isStopped = true;
                         AllowMovement = false;
                         timer = false;
                         return;
                     }
-                    else if (hit.transform.parent.GetComponent<Door>().IsClosed)
+                    else if (hit.transform.parent.parent.GetComponent<Door>().IsClosed)
                     {
                         navMeshAgent.isStopped = false;
                         AllowMovement = true;

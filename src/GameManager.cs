@@ -399,7 +399,7 @@ public class GameManager : Singleton<GameManager>
         }
 
         // the player is looking around ----------------------------------------------------------------
-        if (InputManager.Instance.KeyDown(KEY.LOOK) || InputManager.Instance.KeyPressed(KEY.LOOK) && !isInteracting)
+        if ((InputManager.Instance.KeyDown(KEY.LOOK) || InputManager.Instance.KeyPressed(KEY.LOOK)) && !isInteracting)
         {
             EventManager.TriggerEvent(EVENT.ROTATE_PLAYER_CAMERA, InputManager.Instance.LookAxis);
         }

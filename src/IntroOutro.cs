@@ -8,7 +8,11 @@ public class IntroOutro : MonoBehaviour
 
     private void Start()
     {
-        StartCoroutine(SkipIntro());
+        // Only the intro can be skipped: the game is in CUTSCENE while it runs, in MAIN_GAME at the outro.
+        if (Singleton<GameManager>.Instance.GameState == GAME_STATE.CUTSCENE)
+        {
+            StartCoroutine(SkipIntro());
+        }
     }
 
     /// <summary>
@@ -66,7 +70,7 @@ public class IntroOutro : MonoBehaviour
     }
 
     /// <summary>
-    /// Started as a coroutine by Start; it polls once per frame until Space is pressed.
+    /// Started as a coroutine by Start in the intro; it polls once per frame until Space is pressed.
     /// </summary>
     public IEnumerator SkipIntro()
     {

@@ -1,5 +1,6 @@
-// Stand-in for Unity's navigation, plain: no mesh, agents walk in straight lines to their destination and stop
-// at an activated off-mesh link on their way until the script completes it.
+// Stand-in for Unity's navigation, plain: no mesh, agents walk in straight lines to their destination; at an
+// activated off-mesh link on their way they cross it at their speed, or without autoTraverseOffMeshLink stop
+// there until the script completes it.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -51,6 +52,7 @@ namespace UnityEngine.AI
         public float baseOffset;
         public bool isStopped;
         public bool autoRepath = true;
+        public bool autoTraverseOffMeshLink = true;
         public bool updateRotation = true;
         public Vector3 destination;
         public bool hasPath;
@@ -111,8 +113,16 @@ namespace UnityEngine.AI
 
         void Step(float dt)
         {
-            if (isStopped || isOnOffMeshLink || !hasPath || dt <= 0) return;
+            if (isStopped || !hasPath || dt <= 0) return;
             float step = speed * dt;
+            if (isOnOffMeshLink)
+            {
+                if (!autoTraverseOffMeshLink) return;
+                Vector3 end = new Vector3(currentOffMeshLinkData.endPos.x, transform.position.y, currentOffMeshLinkData.endPos.z);
+                transform.position = Vector3.MoveTowards(transform.position, end, step);
+                if (transform.position == end) CompleteOffMeshLink();
+                return;
+            }
             var link = nextOffMeshLinkData;
             if (link.valid && Vector3.Distance(Flat(transform.position), Flat(link.startPos)) <= step)
             {

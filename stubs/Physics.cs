@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics, plain: every collider is its world-space axis-aligned box; rays, line casts,
-// capsule overlaps, trigger and collision enter messages, and rigid bodies moved by their velocity with gravity.
+// capsule overlaps, trigger and collision enter messages (as in Unity, collisions only with a non-kinematic body),
+// and rigid bodies moved by their velocity with gravity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -189,10 +190,11 @@ namespace UnityEngine
                     if (touching.Contains((a, b))) continue;
                     if (a.isTrigger || b.isTrigger)
                     {
+                        // Trigger messages need a body on either side; collision messages a moving (non-kinematic) one.
                         Runtime.SendAll(a.gameObject, "OnTriggerEnter", b);
                         Runtime.SendAll(b.gameObject, "OnTriggerEnter", a);
                     }
-                    else
+                    else if (bodyA != null && !bodyA.isKinematic || bodyB != null && !bodyB.isKinematic)
                     {
                         Runtime.SendAll(a.gameObject, "OnCollisionEnter", new Collision { collider = b });
                         Runtime.SendAll(b.gameObject, "OnCollisionEnter", new Collision { collider = a });

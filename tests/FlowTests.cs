@@ -38,8 +38,11 @@ public class FlowTests
     [Fact]
     public void OutroEndGoesBackToTheMainMenu()
     {
-        string output = Host.Run(Play.ToLockedDoor + Play.Interact + Play.PushDoor + Play.Walk(60) + "show; send Outro GoToMainMenu; frames 3; show");
+        string output = Host.Run(Play.ToLockedDoor + Play.Interact + Play.PushDoor + Play.Walk(60) + "show; key Space; frames 1; inspect Outro; inspect AudioManager(Singleton); send Outro GoToMainMenu; frames 3; show");
         Assert.Contains("scenes: Managers, Outro\n", output.After("show"));
+        // Space skips the intro alone.
+        Assert.Contains("state=\"OutroFade\" normalizedTime=0\n", output.After("inspect Outro"));
+        Assert.Contains("INTRO playing volume=1.00 timeline=0 ", output.After("inspect AudioManager(Singleton)"));
         Assert.Contains("scenes: Managers\nstate: MAIN_MENU, timeScale: 0, cursor: None visible\nopen: MainMenu", output.After("show", 2));
     }
 

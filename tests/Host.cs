@@ -52,5 +52,5 @@ public static class Play
     /// <summary>North past the outsider's pad, then in front of the hall door.</summary>
     public static readonly string ToHallDoor = NewGame + Turn(-14) + Walk(60) + Turn(14) + Walk(15, "Horizontal") + Walk(30);
     /// <summary>Looks up, then holds Interact while the mouse pulls down: the door swings away.</summary>
-    public const string PushDoor = "axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; axis Interact 1; frames 2; axis Mouse Y -0.3; frames 22; axis Mouse Y 0; axis Interact 0; frames 20; ";
+    public const string PushDoor = "axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; axis Interact 1; frames 2; axis Mouse Y -0.3; frames 16; axis Mouse Y 0; axis Interact 0; frames 20; ";
 }

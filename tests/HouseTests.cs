@@ -7,13 +7,13 @@ public class HouseTests
     {
         // South-west over the pads, then back over them.
         string output = Host.Run(Play.NewGame + Play.Turn(-135) + Play.Walk(120) + Play.Turn(180) + Play.Walk(100) +
-            "show; inspect Lights/Lamp1; inspect Lights/Switch; inspect Vase/Flowers; inspect Painting; inspect LockedDoor; inspect CH_Outsider(Clone); inspect AudioManager(Singleton)");
+            "show; inspect House/Props/Lights/Lamp1; inspect House/Props/Lights/Switch; inspect House/Props/Vase/Flowers; inspect House/Props/Painting; inspect House/Doors/LockedDoor; inspect CH_Outsider(Clone); inspect AudioManager(Singleton)");
         Assert.Contains("scenes: Managers, House, Attic\n", output.After("show"));
-        Assert.Contains("active False", output.After("inspect Lights/Lamp1"));
-        Assert.Contains("active True", output.After("inspect Lights/Switch"));
-        Assert.Contains("active False", output.After("inspect Vase/Flowers"));
-        Assert.Contains("active True", output.After("inspect Painting"));
-        Assert.Contains("IsLocked=False", output.After("inspect LockedDoor"));
+        Assert.Contains("active False", output.After("inspect House/Props/Lights/Lamp1"));
+        Assert.Contains("active True", output.After("inspect House/Props/Lights/Switch"));
+        Assert.Contains("active False", output.After("inspect House/Props/Vase/Flowers"));
+        Assert.Contains("active True", output.After("inspect House/Props/Painting"));
+        Assert.Contains("IsLocked=False", output.After("inspect House/Doors/LockedDoor"));
         Assert.Contains("active True", output.After("inspect CH_Outsider(Clone)"));
         Assert.Contains("currentState=ROAM", output.After("inspect CH_Outsider(Clone)"));
         Assert.Contains("\"SEARCHING_THE_HOUSE\": event:/Ambience/SEARCHING_THE_HOUSE stopped", output.After("inspect AudioManager(Singleton)"));
@@ -25,12 +25,12 @@ public class HouseTests
     [Fact]
     public void AudioZonesPlayOrSetAParameterOnceWhenThePlayerEnters()
     {
-        string output = Host.Run(Play.NewGame + "inspect HouseAmbience; " + Play.Turn(-90) + Play.Walk(40) + "inspect AudioManager(Singleton); inspect AmbienceIntensity; " +
+        string output = Host.Run(Play.NewGame + "inspect House/Triggers/HouseAmbience; " + Play.Turn(-90) + Play.Walk(40) + "inspect AudioManager(Singleton); inspect House/Triggers/AmbienceIntensity; " +
             Play.Turn(180) + Play.Walk(90) + "inspect AudioManager(Singleton)");
         Assert.Contains("FMOD start event:/Ambience/SEARCHING_THE_HOUSE", output.After("frames 3"));
-        Assert.Contains("active False", output.After("inspect HouseAmbience"));
+        Assert.Contains("active False", output.After("inspect House/Triggers/HouseAmbience"));
         Assert.Contains("SEARCHING_THE_HOUSE playing volume=1.00 timeline=0 at=(0.00, 0.00, 0.00) Intensity=1.00", output.After("inspect AudioManager(Singleton)"));
-        Assert.Contains("active False", output.After("inspect AmbienceIntensity"));
+        Assert.Contains("active False", output.After("inspect House/Triggers/AmbienceIntensity"));
         Assert.Equal(1, output.Count("FMOD start event:/SFX/Environment/FLOOR_CREAK"));
         Assert.DoesNotContain("FLOOR_CREAK\":", output.After("inspect AudioManager(Singleton)", 2));
     }
@@ -39,8 +39,8 @@ public class HouseTests
     public void WalkingIntoTheWindowBreaksIt()
     {
         string output = Host.Run(Play.NewGame + Play.Turn(135) + "axis Vertical 1; frames 50; axis Vertical 0; frames 1; " +
-            "inspect Window; inspect WindowBroken(Clone); inspect WindowBroken(Clone)/Shard2; inspect WindowBroken(Clone)/Bugs");
-        string window = output.After("inspect Window");
+            "inspect House/Triggers/Window; inspect WindowBroken(Clone); inspect WindowBroken(Clone)/Shard2; inspect WindowBroken(Clone)/Bugs");
+        string window = output.After("inspect House/Triggers/Window");
         Assert.Contains("triggering", output);
         Assert.Contains("BoxCollider: enabled=False", window);
         Assert.Contains("MeshRenderer: enabled=False", window);

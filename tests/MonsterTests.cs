@@ -41,7 +41,7 @@ public class MonsterTests
     [Fact]
     public void OutsiderSeeingThePlayerChasesThroughTheOpenDoorAndStopsCloseToHim()
     {
-        string output = Host.Run(OutsiderSeesThePlayer + "inspect CH_Outsider(Clone); axis Vertical -1; frames 40; axis Vertical 0; frames 60; inspect CH_Outsider(Clone); frames 60; inspect CH_Outsider(Clone)");
+        string output = Host.Run(OutsiderSeesThePlayer + "inspect CH_Outsider(Clone); axis Vertical -1; frames 40; axis Vertical 0; frames 60; inspect CH_Outsider(Clone); frames 90; inspect CH_Outsider(Clone)");
         string seen = output.After("inspect CH_Outsider(Clone)");
         Assert.Contains("FMOD start event:/Ambience/OUTSIDER_CHASING", output);
         Assert.Contains("Attack=True", seen);
@@ -59,20 +59,20 @@ public class MonsterTests
     public void ShuttingTheDeathRoomDoorTogglesItsObjectsAfterFourSecondsAndTheThirdTimeSendsTheOutsiderAway()
     {
         // The door is pushed past the peeking angle, pulled back and let go: it shuts itself.
-        const string cycle = "axis Interact 1; frames 2; axis Mouse Y -0.3; frames 14; inspect HallDoor; axis Mouse Y 0.3; frames 14; axis Mouse Y 0; axis Interact 0; frames 60; inspect HallDoor; ";
-        string output = Host.Run(Play.ToHallDoor + "frames 450; axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; " + cycle + "frames 170; inspect HallBlood; frames 10; inspect HallBlood; frames 2; inspect CH_Outsider(Clone); " +
-            cycle + "frames 250; " + cycle + "frames 250; inspect HallCandles; inspect CH_Outsider(Clone)");
-        Assert.Contains("IsClosed=False", output.After("inspect HallDoor"));
-        Assert.Contains("IsClosed=True", output.After("inspect HallDoor", 2));
+        const string cycle = "axis Interact 1; frames 2; axis Mouse Y -0.3; frames 14; inspect House/Doors/HallDoor; axis Mouse Y 0.3; frames 14; axis Mouse Y 0; axis Interact 0; frames 60; inspect House/Doors/HallDoor; ";
+        string output = Host.Run(Play.ToHallDoor + "frames 450; axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; " + cycle + "frames 170; inspect House/Props/HallBlood; frames 10; inspect House/Props/HallBlood; frames 2; inspect CH_Outsider(Clone); " +
+            cycle + "frames 250; " + cycle + "frames 250; inspect House/Props/HallCandles; inspect CH_Outsider(Clone)");
+        Assert.Contains("IsClosed=False", output.After("inspect House/Doors/HallDoor"));
+        Assert.Contains("IsClosed=True", output.After("inspect House/Doors/HallDoor", 2));
         Assert.Contains("Check death room", output.After("frames 14", 2));
-        Assert.Contains("active False", output.After("inspect HallBlood"));
+        Assert.Contains("active False", output.After("inspect House/Props/HallBlood"));
         Assert.Contains("Trigger custom event", output.After("frames 10"));
-        Assert.Contains("active True", output.After("inspect HallBlood", 2));
+        Assert.Contains("active True", output.After("inspect House/Props/HallBlood", 2));
         // The hall's next room trigger came in with the blood: the outsider is now in death room 2.
         Assert.Contains("deathRoom=2 ", output.After("inspect CH_Outsider(Clone)"));
         Assert.Contains("turn=2", output.After("inspect CH_Outsider(Clone)"));
         Assert.Equal(3, output.Count("Check death room"));
-        Assert.Contains("active True", output.After("inspect HallCandles"));
+        Assert.Contains("active True", output.After("inspect House/Props/HallCandles"));
         Assert.Contains("active False", output.After("inspect CH_Outsider(Clone)", 2));
     }
 
@@ -81,13 +81,13 @@ public class MonsterTests
     [Fact]
     public void SoldierSeeingThePlayerCloseStopsAimsAndFiresShotsUntilHeDies()
     {
-        string output = Host.Run(IntoTheHall + "inspect Soldier/Gun; frames 1200; inspect Soldier; " + "frames 3; inspect Soldier/Gun/Barrel/MuzzleFlash; ".Repeat(18) + "inspect Soldier; frames 120; show");
+        string output = Host.Run(IntoTheHall + "inspect Soldier/Gun; frames 1220; inspect Soldier; " + "frames 3; inspect Soldier/Gun/Barrel/MuzzleFlash; ".Repeat(18) + "inspect Soldier; frames 120; show");
         Assert.Contains("localEuler=(89.98, -0.00, 0.00)", output.After("inspect Soldier/Gun"));
         string aiming = output.After("inspect Soldier");
         Assert.Contains("Attack=True", aiming);
         Assert.InRange(aiming.Number("playerDistance"), 4, 5);
-        Assert.Contains("Light: enabled=True", output.Split("> frames 1200")[1]);
-        Assert.Contains("Light: enabled=False", output.Split("> frames 1200")[1]);
+        Assert.Contains("Light: enabled=True", output.Split("> frames 1220")[1]);
+        Assert.Contains("Light: enabled=False", output.Split("> frames 1220")[1]);
         // A shot every 0.4 s (24 frames), each hit -50.
         Assert.Equal(aiming.Number("bulletAmount") - 2, output.After("inspect Soldier", 2).Number("bulletAmount"));
         Assert.True(output.Count("\n-50\n") >= 2);
@@ -105,25 +105,29 @@ public class MonsterTests
     }
 
     [Fact]
-    public void FootprintMonsterWalksUnseenLeavingFadingFootprintsAndFreezesInSight()
+    public void FootprintMonsterFreezesBehindTheShutDoorAndInSightAndWalksUnseenThroughTheOpenOne()
     {
-        string output = Host.Run(Play.NewGame + Play.Turn(180) + Play.Walk(40) + "frames 300; inspect FootprintMonster; inspect FootprintRight(Clone); " +
-            Play.Turn(180) + Play.Walk(120) + Play.PushDoor + "inspect FootprintMonster; " + Play.Walk(12) + "inspect Player");
-        string walking = output.After("inspect FootprintMonster");
-        Assert.Contains("position=(0.00, 0.20, 11.00)", walking);
-        Assert.Equal(11, walking.Count("(Clone)"));
+        string output = Host.Run(Play.NewGame + Play.Turn(180) + Play.Walk(40) + Play.Turn(180) + "frames 60; inspect FootprintMonster; " + Play.Walk(120) + Play.PushDoor +
+            "inspect FootprintMonster; " + Play.Turn(180) + Play.Walk(40) + "frames 300; inspect FootprintMonster; inspect FootprintRight(Clone); frames 240; inspect Player");
+        // On screen behind the shut hall door, its sight line meets the door's panel.
+        Assert.DoesNotContain("Exception", output);
+        string behindTheDoor = output.After("inspect FootprintMonster");
+        Assert.Contains("isStopped=True", behindTheDoor);
+        Assert.Contains("AllowMovement=False", behindTheDoor);
+        Assert.Contains("AllowMovement=False", output.After("inspect FootprintMonster", 2));
+        // Unseen, it crossed the open door's link and went on after the player.
+        string walking = output.After("inspect FootprintMonster", 3);
+        Assert.Matches(@"position=\(-?0\.0\d, 0\.20, [0-8]\.\d\d\)", walking);
+        Assert.Equal(12, walking.Count("(Clone)"));
         Assert.Contains("FMOD start event:/SFX/Monsters/FOOTSTEP_FM", output);
         Assert.Contains("color=RGBA(0.000, 0.000, 0.000, 0.200)", output.After("inspect FootprintRight(Clone)"));
-        string seen = output.After("inspect FootprintMonster", 2);
-        Assert.Contains("AllowMovement=False", seen);
-        Assert.Equal(12, seen.Count("(Clone)"));
         Assert.InRange(output.After("inspect Player").Number("health"), 1, 99);
     }
 
     [Fact]
     public void FootprintMonsterBangsTheClosedDoorAheadUntilItIsLetGo()
     {
-        string output = Host.Run(Play.NewGame + Play.Turn(180) + Play.Walk(40) + "frames 300; send FootprintMonster CheckDoor False; frames 60; inspect FootprintMonster; send FootprintMonster RestoreMovement; frames 1; inspect FootprintMonster");
+        string output = Host.Run(Play.NewGame + Play.Turn(180) + Play.Walk(40) + "frames 190; send FootprintMonster CheckDoor False; frames 60; inspect FootprintMonster; send FootprintMonster RestoreMovement; frames 1; inspect FootprintMonster");
         Assert.Contains("FMOD start event:/SFX/Environment/DOOR_CLOSING_3", output.After("frames 60"));
         string stopped = output.After("inspect FootprintMonster");
         Assert.Contains("isStopped=True", stopped);

@@ -90,12 +90,23 @@ public class PlayerTests
     }
 
     [Fact]
+    public void InteractAtTheFloorThroughAPadDoesNothing()
+    {
+        // Looking down through the lights pad, a walk-in volume that the view ray passes.
+        string output = Host.Run(Play.NewGame + "axis Mouse Y -10; frames 1; axis Mouse Y 0; frames 20; " + Play.Turn(-135) + "inspect Player; " + Play.Interact + "inspect House/Props/Lights/Lamp1; show");
+        Assert.Contains("lookTarget=Floor ", output.After("inspect Player"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("active True", output.After("inspect House/Props/Lights/Lamp1"));
+        Assert.Contains("state: MAIN_GAME", output.After("show"));
+    }
+
+    [Fact]
     public void AKeyOpensTheLockedDoorWhoseIdItHoldsAndIsTakenAway()
     {
-        string output = Host.Run(Play.ToLockedDoor + "inspect Key; inspect Player; " + Play.Interact + "inspect LockedDoor; inspect Player");
-        Assert.Contains("Key: tag Untagged, layer 0, active False", output.After("inspect Key"));
+        string output = Host.Run(Play.ToLockedDoor + "inspect House/Props/Key; inspect Player; " + Play.Interact + "inspect House/Doors/LockedDoor; inspect Player");
+        Assert.Contains("Key: tag Untagged, layer 0, active False", output.After("inspect House/Props/Key"));
         Assert.Contains("inventory=Inventory{keyIDs=[7]}", output.After("inspect Player"));
-        Assert.Contains("IsLocked=False", output.After("inspect LockedDoor"));
+        Assert.Contains("IsLocked=False", output.After("inspect House/Doors/LockedDoor"));
         Assert.Contains("inventory=Inventory{keyIDs=[]}", output.After("inspect Player", 2));
     }
 
@@ -103,26 +114,31 @@ public class PlayerTests
     public void WithoutTheKeyTheDoorStaysLocked()
     {
         // Crouching under the key leaves it where it hangs.
-        string output = Host.Run(Play.NewGame + Play.Turn(90) + "axis Crouch 1; " + Play.Walk(150) + "axis Crouch 0; frames 20; " + Play.Interact + Play.PushDoor + "inspect LockedDoor; inspect LockedDoor/Hinge");
-        Assert.Contains("IsLocked=True", output.After("inspect LockedDoor"));
-        Assert.Contains("localEuler=(-0.00, 0.00, 0.00)", output.After("inspect LockedDoor/Hinge"));
+        string output = Host.Run(Play.NewGame + Play.Turn(90) + "axis Crouch 1; " + Play.Walk(150) + "axis Crouch 0; frames 20; " + Play.Interact + Play.PushDoor + "inspect House/Doors/LockedDoor; inspect House/Doors/LockedDoor/Hinge");
+        Assert.Contains("IsLocked=True", output.After("inspect House/Doors/LockedDoor"));
+        Assert.Contains("localEuler=(-0.00, 0.00, 0.00)", output.After("inspect House/Doors/LockedDoor/Hinge"));
     }
 
     [Fact]
-    public void DoorsSwingAwayUpToNinetyDegreesStopAtThePlayerAndShutInsideThePeekingAngle()
+    public void DoorsSwingAwayUpToNinetyDegreesStopAtThePlayerOrACupboardAndShutInsideThePeekingAngle()
     {
-        string output = Host.Run(Play.ToLockedDoor + Play.Interact + Play.PushDoor + "inspect LockedDoor; inspect LockedDoor/Hinge");
-        Assert.Contains("IsClosed=False", output.After("inspect LockedDoor"));
-        Assert.Contains("localEuler=(-0.00, 87.00, 0.00)", output.After("inspect LockedDoor/Hinge"));
+        string output = Host.Run(Play.ToLockedDoor + Play.Interact + Play.PushDoor + "inspect House/Doors/LockedDoor; inspect House/Doors/LockedDoor/Hinge; inspect Player/Camera");
+        Assert.Contains("IsClosed=False", output.After("inspect House/Doors/LockedDoor"));
+        Assert.Contains("localEuler=(-0.00, 87.00, 0.00)", output.After("inspect House/Doors/LockedDoor/Hinge"));
+        // The view holds still while the door is dragged.
+        Assert.Contains("localEuler=(340.00, 90.00, 0.00)", output.After("inspect Player/Camera"));
 
-        // Pulled toward the player, it stops when it hits him.
-        output = Host.Run(Play.ToLockedDoor + Play.Interact + "axis Interact 1; frames 2; axis Mouse Y 1; frames 10; axis Mouse Y 0; axis Interact 0; frames 20; inspect LockedDoor/Hinge");
-        Assert.Contains("localEuler=(-0.00, 335.89, 0.00)", output.After("inspect LockedDoor/Hinge"));
+        // Pulled toward the player a step back and let go, it swings on until it hits him.
+        output = Host.Run(Play.ToLockedDoor + Play.Interact + Play.Walk(10, "Vertical", -1) + "axis Interact 1; frames 2; axis Mouse Y 0.3; frames 16; axis Mouse Y 0; axis Interact 0; frames 60; inspect House/Doors/LockedDoor/Hinge");
+        Assert.Contains("localEuler=(-0.00, 288.00, 0.00)", output.After("inspect House/Doors/LockedDoor/Hinge"));
+        // The hall door pulled the same way swings on into the cupboard beside it.
+        output = Host.Run(Play.ToHallDoor + "axis Interact 1; frames 2; axis Mouse Y 0.3; frames 16; axis Mouse Y 0; axis Interact 0; frames 60; inspect House/Doors/HallDoor/Hinge");
+        Assert.Contains("localEuler=(-0.00, 66.00, 0.00)", output.After("inspect House/Doors/HallDoor/Hinge"));
 
         // Let go within 30 degrees, it shuts itself.
-        output = Host.Run(Play.ToLockedDoor + Play.Interact + "axis Interact 1; frames 2; axis Mouse Y -0.3; frames 5; axis Mouse Y 0; axis Interact 0; frames 60; inspect LockedDoor; inspect LockedDoor/Hinge");
+        output = Host.Run(Play.ToLockedDoor + Play.Interact + "axis Interact 1; frames 2; axis Mouse Y -0.3; frames 5; axis Mouse Y 0; axis Interact 0; frames 60; inspect House/Doors/LockedDoor; inspect House/Doors/LockedDoor/Hinge");
         Assert.Contains("FMOD start event:/SFX/Environment/DOOR_CLOSING_3", output);
-        Assert.Contains("IsClosed=True", output.After("inspect LockedDoor"));
-        Assert.Contains("localEuler=(-0.00, 0.00, 0.00)", output.After("inspect LockedDoor/Hinge"));
+        Assert.Contains("IsClosed=True", output.After("inspect House/Doors/LockedDoor"));
+        Assert.Contains("localEuler=(-0.00, 0.00, 0.00)", output.After("inspect House/Doors/LockedDoor/Hinge"));
     }
 }
