@@ -129,10 +129,11 @@ public class PlayerTests
         Assert.Contains("localEuler=(340.00, 90.00, 0.00)", output.After("inspect Player/Camera"));
 
         // Pulled toward the player a step back and let go, it swings on until it hits him.
-        output = Host.Run(Play.ToLockedDoor + Play.Interact + Play.Walk(10, "Vertical", -1) + "axis Interact 1; frames 2; axis Mouse Y 0.3; frames 16; axis Mouse Y 0; axis Interact 0; frames 60; inspect House/Doors/LockedDoor/Hinge");
+        const string pullAndLetGo = "axis Interact 1; frames 2; axis Mouse Y 0.3; frames 16; axis Mouse Y 0; axis Interact 0; frames 60; ";
+        output = Host.Run(Play.ToLockedDoor + Play.Interact + Play.Walk(10, "Vertical", -1) + pullAndLetGo + "inspect House/Doors/LockedDoor/Hinge");
         Assert.Contains("localEuler=(-0.00, 288.00, 0.00)", output.After("inspect House/Doors/LockedDoor/Hinge"));
         // The hall door pulled the same way swings on into the cupboard beside it.
-        output = Host.Run(Play.ToHallDoor + "axis Interact 1; frames 2; axis Mouse Y 0.3; frames 16; axis Mouse Y 0; axis Interact 0; frames 60; inspect House/Doors/HallDoor/Hinge");
+        output = Host.Run(Play.ToHallDoor + pullAndLetGo + "inspect House/Doors/HallDoor/Hinge");
         Assert.Contains("localEuler=(-0.00, 66.00, 0.00)", output.After("inspect House/Doors/HallDoor/Hinge"));
 
         // Let go within 30 degrees, it shuts itself.
