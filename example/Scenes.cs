@@ -309,7 +309,7 @@ public static class Scenes
         Trigger("OldLadyTrigger", triggers, new Vector3(0, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = oldLadySpawn; });
         var farAway = Make("FarAway", points, new Vector3(0, 0, 25));
         Trigger("MoveTrigger", triggers, new Vector3(1.2f, 0.075f, -1.2f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.MOVE; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = farAway; });
-        Trigger("DisableTrigger", triggers, new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; i.MonsterLocation = farAway; });
+        Trigger("DisableTrigger", triggers, new Vector3(1.9f, 0.075f, -1.9f), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.DISABLE; i.Monsters = MONSTERS.OLD_LADY; });
         // South: the footprint monster is let loose in the hall; north, off the way to the hall door: the outsider comes.
         Trigger("HallTrigger", triggers, new Vector3(-1.5f, 0.075f, 6), i => { i.DoMonsterAction = true; i.MonsterAction = MONSTER_ACTION.SPAWN; i.Monsters = MONSTERS.OUTSIDER; i.MonsterLocation = outsiderSpawn; i.MonsterRotation = new Vector3(0, 180, 0); });
         Trigger("FootprintTrigger", triggers, new Vector3(0, 0.075f, -2), i => { i.ToggleGameObjectActivity = true; i.GameObjectsToBeToggled = new List<GameObject> { footprints }; });

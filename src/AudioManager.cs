@@ -64,11 +64,16 @@ public class AudioManager : Singleton<AudioManager>
 
             if (isOneShot == false)
             {
-                // With a duplicate key only the first instance is stored, but the new one still
-                // plays.
+                // A duplicate key replaces the stored instance, which is stopped and released first.
                 if (audioInstances.ContainsKey(fileName) == false)
                 {
                     audioInstances.Add(fileName, eventInstance);
+                }
+                else
+                {
+                    audioInstances[fileName].stop(STOP_MODE.ALLOWFADEOUT);
+                    audioInstances[fileName].release();
+                    audioInstances[fileName] = eventInstance;
                 }
             }
 
@@ -97,6 +102,12 @@ public class AudioManager : Singleton<AudioManager>
                 {
                     audioInstances.Add(fileName, eventInstance);
                 }
+                else
+                {
+                    audioInstances[fileName].stop(STOP_MODE.ALLOWFADEOUT);
+                    audioInstances[fileName].release();
+                    audioInstances[fileName] = eventInstance;
+                }
             }
 
             eventInstance.start();
@@ -116,6 +127,9 @@ public class AudioManager : Singleton<AudioManager>
             if (audioInstance.Key == eventPath)
             {
                 audioInstance.Value.stop(STOP_MODE.ALLOWFADEOUT);
+                audioInstance.Value.release();
+                audioInstances.Remove(eventPath);
+                break;
             }
         }
     }

@@ -46,10 +46,11 @@ public class BreakableWindow : MonoBehaviour
         brokenWindow = Instantiate(thisWindowSize, transform.position, transform.rotation);
         brokenWindow.SetActive(false);
 
-        bugParticles = brokenWindow.transform.GetComponentInChildren<ParticleSystem>();
+        // The copy is inactive now, so its children are only found with includeInactive.
+        bugParticles = brokenWindow.transform.GetComponentInChildren<ParticleSystem>(true);
         bugParticles.Stop();
 
-        shards = brokenWindow.GetComponentsInChildren<Rigidbody>();
+        shards = brokenWindow.GetComponentsInChildren<Rigidbody>(true);
     }
 
     private void OnDrawGizmosSelected()

@@ -89,9 +89,8 @@ public class Door : InteractableObject
                 {
                     angularVelocity = Vector3.zero;
                 }
-                // The step grows with the time since the game started, so the pull gets faster the
-                // longer the game has run.
-                hingeTransform.localRotation = Quaternion.RotateTowards(hingeTransform.localRotation, Quaternion.identity, Time.fixedTime * 0.1f);
+                // Pulls shut at 60 degrees a second, a step each fixed tick.
+                hingeTransform.localRotation = Quaternion.RotateTowards(hingeTransform.localRotation, Quaternion.identity, Time.fixedDeltaTime * 60f);
                 if (currentRotationAngle <= 1f)
                 {
                     hingeTransform.localRotation = Quaternion.identity;

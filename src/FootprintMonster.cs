@@ -65,7 +65,7 @@ public class FootprintMonster : Monster
             EventManager.TriggerEvent<float>(EVENT.CHANGE_PLAYER_HEALTH, damageAmount);
         }
 
-        rotationQ = Quaternion.Euler(transform.rotation.x, transform.rotation.y, transform.rotation.z);
+        rotationQ = transform.rotation;
 
         if (timer == true)
         {
@@ -133,7 +133,7 @@ public class FootprintMonster : Monster
                         timer = false;
                         return;
                     }
-                    else if (hit.transform.parent.parent.GetComponent<Door>().IsClosed)
+                    else if (!hit.transform.parent.parent.GetComponent<Door>().IsClosed)
                     {
                         navMeshAgent.isStopped = false;
                         AllowMovement = true;
@@ -168,7 +168,7 @@ public class FootprintMonster : Monster
             }
 
             rightLocation = this.gameObject.transform.GetChild(0).position;
-            rotation = new Vector3(transform.eulerAngles.x - 90f, transform.eulerAngles.y, rotationQ.z); // spawn footprints here
+            rotation = new Vector3(transform.eulerAngles.x - 90f, transform.eulerAngles.y, rotationQ.eulerAngles.z); // spawn footprints here
 
             GameObject footPrintObjectRight = Instantiate(RightFootprint, rightLocation, Quaternion.Euler(rotation));
             footprintList.Add(footPrintObjectRight);
@@ -195,7 +195,7 @@ public class FootprintMonster : Monster
             }
 
             leftLocation = this.gameObject.transform.GetChild(1).position;
-            rotation = new Vector3(transform.eulerAngles.x - 90f, transform.eulerAngles.y, rotationQ.z); // spawn left footprint
+            rotation = new Vector3(transform.eulerAngles.x - 90f, transform.eulerAngles.y, rotationQ.eulerAngles.z); // spawn left footprint
 
             GameObject footPrintObjectLeft = Instantiate(LeftFootprint, leftLocation, Quaternion.Euler(rotation));
             footprintList.Add(footPrintObjectLeft);

@@ -262,7 +262,7 @@ public class GameManager : Singleton<GameManager>
         {
             connection.Open();
 
-            IDbCommand command = connection.CreateCommand();
+            using IDbCommand command = connection.CreateCommand();
             string sqlQuery = "SELECT * FROM Notes WHERE ID=@id";
 
             command.CommandText = sqlQuery;
@@ -273,7 +273,7 @@ public class GameManager : Singleton<GameManager>
             command.Parameters.Add(idParameter);
 
             // If no row has this ID, the loop never runs and a default NoteData is returned.
-            IDataReader reader = command.ExecuteReader();
+            using IDataReader reader = command.ExecuteReader();
 
             NoteData noteData = new NoteData();
 
@@ -281,7 +281,8 @@ public class GameManager : Singleton<GameManager>
             {
 
                 // Columns are read by position, so this depends on the column order of the Notes
-                // table; a NULL column makes GetString throw.
+                // table; a NULL column makes GetString throw, and the usings still dispose the
+                // reader and command.
                 noteData.ID = reader.GetInt32(0);
                 noteData.Act = reader.GetInt32(1);
                 noteData.Name = reader.GetString(2);
@@ -293,8 +294,6 @@ public class GameManager : Singleton<GameManager>
 
             }
 
-            reader.Dispose();
-            command.Dispose();
             connection.Close();
 
             return noteData;
@@ -355,7 +354,7 @@ public class GameManager : Singleton<GameManager>
             if (currentPlayerLookTarget != null)
             {
                 // check if the target is interactable, or a door, which has a panel in its children with the interactable object component
-                if (currentPlayerLookTarget.GetComponent<InteractableObject>() != null || currentPlayerLookTarget.transform.parent.parent.GetComponent<Door>() != null)
+                if (currentPlayerLookTarget.GetComponent<InteractableObject>() != null || (currentPlayerLookTarget.transform.parent != null && currentPlayerLookTarget.transform.parent.parent != null && currentPlayerLookTarget.transform.parent.parent.GetComponent<Door>() != null))
                 {
                     // if it does, interact with the target object
                     InteractableObject targetComponent = currentPlayerLookTarget.GetComponent<InteractableObject>();
@@ -372,7 +371,8 @@ public class GameManager : Singleton<GameManager>
                         return;
                     }
 
-                    if (targetComponent.Type != INTERACTABLE_OBJECT_TYPE.DOOR)
+                    // A door panel without its own InteractableObject is swung by the player alone.
+                    if (targetComponent != null && targetComponent.Type != INTERACTABLE_OBJECT_TYPE.DOOR)
                     {
                         InteractWithObject(targetComponent);
                     }

@@ -196,8 +196,8 @@ public class InteractableObject : MonoBehaviour
     private void TriggerMonsterAction()
     {
         // After first use, a DISABLE action takes the full constructor path, which reads
-        // MonsterLocation, so it then needs a location set.
-        if (!IsUsed && MonsterAction == MONSTER_ACTION.DISABLE)
+        // MonsterLocation, unless no location is set.
+        if ((!IsUsed || MonsterLocation == null) && MonsterAction == MONSTER_ACTION.DISABLE)
         {
             EventManager.TriggerEvent<MonsterActionParameters>(EVENT.MONSTER_ACTION, new MonsterActionParameters(MonsterAction, Monsters));
         }

@@ -26,9 +26,8 @@ public class Inventory
     {
         // Throws if the list is empty.
         UnityEngine.Debug.Log(keyIDs[0]);
-        // Removing in a forward loop skips the entry after each removal, so back-to-back duplicate
-        // IDs are not all removed.
-        for (int i = 0; i < keyIDs.Count; i++)
+        // Removing from the back, so no entry is skipped after a removal and every copy of the ID goes.
+        for (int i = keyIDs.Count - 1; i >= 0; i--)
         {
             if (keyIDs[i] == keyID)
             {

@@ -324,9 +324,9 @@ public abstract class Monster : MonoBehaviour
 
         // calculating the path we need to go through to reach the destination
         NavMesh.CalculatePath(transform.position, destination, NavMesh.AllAreas, navMeshPath);
-        // corners[1] is the first point after the start position. Rotate reads corner as Euler
-        // angles, so zeroing x and z leaves only a yaw.
-        corner = navMeshPath.corners[1];
+        // corners[1] is the first point after the start position; without one the heading stays.
+        // Rotate reads corner as Euler angles, so zeroing x and z leaves only the yaw toward it.
+        corner = navMeshPath.corners.Length > 1 ? Quaternion.LookRotation(navMeshPath.corners[1] - transform.position).eulerAngles : transform.eulerAngles;
         corner.x = 0;
         corner.z = 0;
         rotate = true;

@@ -211,9 +211,10 @@ public struct Monsters
         }
         if(monster == MONSTERS.OLD_LADY)
         {
-            // Old_Lady is moved through the transform and isIdleState is ignored for her.
+            // Old_Lady is moved through the transform, then set idle or ringing as asked.
             this.Old_Lady.transform.position = target;
             this.Old_Lady.transform.rotation = Quaternion.Euler(rotation);
+            this.Old_Lady.GetComponent<OldLady>().SetState(isIdleState);
         }
     }
     #endregion MoveMonsters

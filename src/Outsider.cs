@@ -102,7 +102,7 @@ public class Outsider : Monster
 
                 // A linecast along the current off-mesh link detects a door collider; the Door
                 // component is expected on the collider's grandparent.
-                if (Physics.Linecast(navMeshAgent.currentOffMeshLinkData.startPos, navMeshAgent.currentOffMeshLinkData.endPos, out hit2) && hit2.transform.parent != null)
+                if (Physics.Linecast(navMeshAgent.currentOffMeshLinkData.startPos, navMeshAgent.currentOffMeshLinkData.endPos, out hit2) && hit2.transform.parent != null && hit2.transform.parent.parent != null)
                 {
                     if (hit2.transform.parent.parent.GetComponent<Door>() != null && hit2.transform.parent.parent.GetComponent<Door>().IsClosed == true && checkedPathObstacle == false)
                     {
@@ -148,7 +148,7 @@ public class Outsider : Monster
             {
                 // Contact damage needs the last sight ray to have hit the player, so walls block
                 // it.
-                if (hit.collider.CompareTag("Player"))
+                if (hit.collider != null && hit.collider.CompareTag("Player"))
                 {
                     EventManager.TriggerEvent<float>(EVENT.CHANGE_PLAYER_HEALTH, damageAmount);
                 }
@@ -301,7 +301,7 @@ public class Outsider : Monster
             // way.
             if (Physics.Linecast(direction, wPos, out hit))
             {
-                if(hit.transform.parent.parent.GetComponent<Door>() != null && hit.transform.parent.parent.GetComponent<Door>().IsClosed == false)
+                if(hit.transform.parent != null && hit.transform.parent.parent != null && hit.transform.parent.parent.GetComponent<Door>() != null && hit.transform.parent.parent.GetComponent<Door>().IsClosed == false)
                 {
                     Move(destination, true);
                 }

@@ -115,13 +115,14 @@ public class Player : MonoBehaviour {
             return;
         }
         collisionNormals = GetCollisionNormals();
-        isGrounded = collisionNormals.Count != 0;
+        // Only a contact pushing up (within 60 degrees of straight up) is ground; a wall is not.
+        isGrounded = collisionNormals.Exists(normal => normal.y > 0.5f);
         // Stamina recovers only when nearly still (speed under about 0.32), filling in 5 s. It
-        // drains only while sprinting and moving, emptying in 3 s.
+        // drains only while sprinting (not crouched) and moving, emptying in 3 s.
         if (linearVelocity.sqrMagnitude < 0.1f) {
             stamina += 1 / StaminaRecoveryDuration * Time.deltaTime;
         }
-        else if (isSprinting) {
+        else if (isSprinting && !isCrouching && !isInTightPlaceOwO) {
             stamina -= 1 / StaminaDuration * Time.deltaTime;
         }
 
@@ -168,7 +169,7 @@ public class Player : MonoBehaviour {
         transform.Translate(linearVelocity * Time.deltaTime);
         
         if (isGrounded) {
-            if (isSprinting) {
+            if (isSprinting && stamina != 0 && !isCrouching && !isInTightPlaceOwO) {
                 // Steady speed is Acceleration / MovementDeceleration, so speed times their
                 // inverse is 1 at top speed and the cycle advances StepFrequency per second.
                 // Walking: 1 / 0.15 = 6.67 units/s gives 1.5 footsteps per second.
@@ -187,7 +188,7 @@ public class Player : MonoBehaviour {
                                                     "event:/SFX/Player/Footsteps/FOOTSTEP_WOOD",
                                                     true);
 
-            if (isSprinting) {
+            if (isSprinting && stamina != 0 && !isCrouching && !isInTightPlaceOwO) {
                 EventManager.TriggerEvent<Vector3, float>(EVENT.ATTRACT_MONSTERS, transform.position, SprintNoiseMultiplier);
             }
             else if (isCrouching) {

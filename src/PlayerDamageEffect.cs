@@ -52,4 +52,11 @@ public class PlayerDamageEffect : MonoBehaviour {
 
 		Graphics.Blit(source, destination, PDMaterial);
 	}
+
+	// A HideAndDontSave material is never unloaded with the scene, so it is destroyed here.
+	void OnDisable() {
+		if (PDMaterial != null) {
+			DestroyImmediate(PDMaterial);
+		}
+	}
 }

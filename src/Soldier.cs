@@ -88,7 +88,7 @@ public class Soldier : Monster
 
             if (playerDistance <= damageDistance)
             {
-                if (hit.collider.CompareTag("Player"))
+                if (hit.collider != null && hit.collider.CompareTag("Player"))
                 {
                     EventManager.TriggerEvent<float>(EVENT.CHANGE_PLAYER_HEALTH, damageAmount);
                 }
@@ -134,7 +134,7 @@ public class Soldier : Monster
             }
             else if (Attack == true)
             {
-                if (hit.collider.CompareTag("Player"))
+                if (hit.collider != null && hit.collider.CompareTag("Player"))
                 {
                     // Between 5 units and seeingDistance it closes in; within 5 it stops, turns
                     // and aims.
@@ -186,7 +186,8 @@ public class Soldier : Monster
     /// </summary>
     void OnAttractMonsters(Vector3 source, float noiseMultiplier)
     {
-        if (hit.collider.CompareTag("Player") && seeingAngle < fieldOfView)
+        // Before the first sight ray the stored hit has no collider.
+        if (hit.collider != null && hit.collider.CompareTag("Player") && seeingAngle < fieldOfView)
         {
             return;
         }

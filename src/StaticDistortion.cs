@@ -71,10 +71,17 @@ public class StaticDistortion : MonoBehaviour {
         staticDistortion.SetTexture("_SourceTex", source);
         // Second pass reads the temporary as its main texture and the untouched frame through
         // _SourceTex.
-        Graphics.Blit(lastTexture, destination, staticDistortion, 0);
+        Graphics.Blit(lastTexture, destination, staticDistortion, 1);
 
         // The temporary must be released every frame or the render texture pool keeps growing.
         RenderTexture.ReleaseTemporary(tempTexture);
+    }
+
+    // A HideAndDontSave material is never unloaded with the scene, so it is destroyed here.
+    void OnDisable() {
+        if (staticDistortion != null) {
+            DestroyImmediate(staticDistortion);
+        }
     }
     //#################################################
 }

@@ -25,6 +25,7 @@ namespace UnityEngine
         public override string ToString() => $"{name} ({GetType().Name})";
 
         public static void Destroy(Object obj) { if (obj) Runtime.pendingDestroy.Add(obj); }
+        public static void DestroyImmediate(Object obj) { if (obj) Runtime.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) => Runtime.MoveToScene((target as Component)?.gameObject ?? target as GameObject, Runtime.dontDestroy);
 
         public static T Instantiate<T>(T original) where T : Object => Runtime.Copy(original, null, null);
@@ -81,8 +82,9 @@ namespace UnityEngine
         internal IEnumerable<Component> Live => components.Where(c => !c.destroyed);
         public T GetComponent<T>() => Live.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => Live.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
-        public T[] GetComponentsInChildren<T>() => Runtime.Tree(this, true).SelectMany(g => g.Live.OfType<T>()).ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
+            Runtime.Tree(this, !includeInactive).Where(g => includeInactive || g == this || g.activeInHierarchy).SelectMany(g => g.Live.OfType<T>()).ToArray();
         public bool CompareTag(string t) => tag == t;
 
         public static GameObject FindGameObjectWithTag(string t) => FindGameObjectsWithTag(t).FirstOrDefault();
@@ -97,8 +99,8 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public bool CompareTag(string t) => gameObject.CompareTag(t);
     }
 
@@ -224,6 +226,8 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float fixedTime => time;
+        /// <summary>One fixed step a frame.</summary>
+        public static float fixedDeltaTime => 1f / 60;
         public static int frameCount { get; internal set; }
     }
 

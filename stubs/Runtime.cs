@@ -267,7 +267,8 @@ namespace UnityEngine
                 c.destroyed = true;
                 return;
             }
-            var go = (GameObject)o;
+            // A material or another asset is only marked destroyed.
+            if (!(o is GameObject go)) { o.destroyed = true; return; }
             var tree = Tree(go);
             foreach (var mb in tree.SelectMany(g => g.Live.OfType<MonoBehaviour>()).ToList())
                 if (mb.live) { mb.live = false; Send(mb, "OnDisable"); }

@@ -16,10 +16,22 @@ public class HouseTests
         Assert.Contains("IsLocked=False", output.After("inspect House/Doors/LockedDoor"));
         Assert.Contains("active True", output.After("inspect CH_Outsider(Clone)"));
         Assert.Contains("currentState=ROAM", output.After("inspect CH_Outsider(Clone)"));
-        Assert.Contains("\"SEARCHING_THE_HOUSE\": event:/Ambience/SEARCHING_THE_HOUSE stopped", output.After("inspect AudioManager(Singleton)"));
+        // The stopped ambience is released and no longer kept.
+        Assert.Contains("FMOD stop event:/Ambience/SEARCHING_THE_HOUSE", output);
+        Assert.DoesNotContain("\"SEARCHING_THE_HOUSE\":", output.After("inspect AudioManager(Singleton)"));
         Assert.Contains("\"HOUSE_CHANGED\": event:/Ambience/HOUSE_CHANGED playing", output.After("inspect AudioManager(Singleton)"));
         Assert.Equal(1, output.Count("FMOD start event:/SFX/Environment/HOUSE_CHANGE\n"));
         Assert.Equal(1, output.Count("FMOD start event:/Ambience/HOUSE_CHANGED"));
+    }
+
+    [Fact]
+    public void ADisablePadWithoutALocationSendsTheOldLadyAwayEachTime()
+    {
+        // South-east over the disable pad, back over the old lady's pad beside the way, and over the disable pad again.
+        string output = Host.Run(Play.NewGame + Play.Turn(135) + Play.Walk(25) + Play.Walk(15, "Vertical", -1) + "inspect CH_OldLady(Clone); " + Play.Walk(15) + "inspect CH_OldLady(Clone)");
+        Assert.Contains("active True", output.After("inspect CH_OldLady(Clone)"));
+        Assert.Contains("active False", output.After("inspect CH_OldLady(Clone)", 2));
+        Assert.DoesNotContain("Exception", output);
     }
 
     [Fact]

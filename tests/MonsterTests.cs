@@ -24,15 +24,17 @@ public class MonsterTests
     [Fact]
     public void OutsiderRoamsWaitsAtEachWaypointAndAClosedDoorOnItsLinkStopsIt()
     {
-        string output = Host.Run(Play.ToHallDoor + "inspect CH_Outsider(Clone); frames 60; inspect CH_Outsider(Clone); frames 180; inspect CH_Outsider(Clone); frames 300; inspect CH_Outsider(Clone)");
+        string output = Host.Run(Play.ToHallDoor + "inspect CH_Outsider(Clone); frames 60; inspect CH_Outsider(Clone); frames 180; inspect CH_Outsider(Clone); frames 40; inspect CH_Outsider(Clone); frames 260; inspect CH_Outsider(Clone)");
         Assert.Contains("Roam=True", output.After("inspect CH_Outsider(Clone)"));
         // Arrived at the first waypoint, it waits there.
         string waiting = output.After("inspect CH_Outsider(Clone)", 2);
         Assert.Contains("position=(0.00, 0.00, 14.00)", waiting);
         Assert.Contains("floats={\"Speed\": 0}", waiting);
         Assert.Contains("position=(0.00, 0.00, 14.00)", output.After("inspect CH_Outsider(Clone)", 3));
+        // Already facing the next waypoint, south, it keeps its heading and walks on.
+        Assert.Contains("position=(0.00, 0.00, 13.23) euler=(-0.00, 180.00, 0.00)", output.After("inspect CH_Outsider(Clone)", 4));
         // On its way to the next one, the shut door on the link sends it a step back, idle.
-        string stopped = output.After("inspect CH_Outsider(Clone)", 4);
+        string stopped = output.After("inspect CH_Outsider(Clone)", 5);
         Assert.Contains("position=(0.00, 0.00, 12.00)", stopped);
         Assert.Contains("isStopped=True", stopped);
         Assert.Contains("Idle=True", stopped);
@@ -41,7 +43,7 @@ public class MonsterTests
     [Fact]
     public void OutsiderSeeingThePlayerChasesThroughTheOpenDoorAndStopsCloseToHim()
     {
-        string output = Host.Run(OutsiderSeesThePlayer + "inspect CH_Outsider(Clone); axis Vertical -1; frames 40; axis Vertical 0; frames 60; inspect CH_Outsider(Clone); frames 90; inspect CH_Outsider(Clone)");
+        string output = Host.Run(OutsiderSeesThePlayer + "inspect CH_Outsider(Clone); axis Vertical -1; frames 40; axis Vertical 0; frames 60; inspect CH_Outsider(Clone); frames 90; inspect CH_Outsider(Clone); inspect Player; " + Play.Interact);
         string seen = output.After("inspect CH_Outsider(Clone)");
         Assert.Contains("FMOD start event:/Ambience/OUTSIDER_CHASING", output);
         Assert.Contains("Attack=True", seen);
@@ -53,6 +55,18 @@ public class MonsterTests
         string close = output.After("inspect CH_Outsider(Clone)", 3);
         Assert.InRange(close.Number("playerDistance"), 0, 1.5f);
         Assert.Contains("isStopped=True", close);
+        // Interact while looking at it, an object with no parent: nothing happens.
+        Assert.Contains("lookTarget=CH_Outsider(Clone)", output.After("inspect Player"));
+        Assert.DoesNotContain("Exception", output);
+    }
+
+    [Fact]
+    public void OutsiderRegainingSightRestartsTheChaseSoundInPlaceOfTheOldOne()
+    {
+        string output = Host.Run(OutsiderSeesThePlayer + "axis Vertical -1; frames 150; axis Vertical 0; frames 30; inspect AudioManager(Singleton)");
+        Assert.Equal(2, output.Count("FMOD start event:/Ambience/OUTSIDER_CHASING"));
+        Assert.Equal(1, output.Count("FMOD stop event:/Ambience/OUTSIDER_CHASING"));
+        Assert.Contains("\"OUTSIDER_CHASING\": event:/Ambience/OUTSIDER_CHASING playing volume=1.00 timeline=16144", output.After("inspect AudioManager(Singleton)"));
     }
 
     [Fact]
@@ -102,6 +116,11 @@ public class MonsterTests
         string searching = output.After("inspect Soldier", 2);
         Assert.Contains("Search=True", searching);
         Assert.Contains("destination=(-4.53, 1.00, 9.46)", searching);
+
+        // Crouched, holding sprint makes a crouched step, too quiet for him.
+        output = Host.Run(Play.NewGame + Play.Walk(90) + "frames 1500; axis Crouch 1; axis Sprint 1; " + Play.Walk(90, "Horizontal", -1) + "inspect Soldier; inspect Player");
+        Assert.Contains("Roam=True", output.After("inspect Soldier"));
+        Assert.Contains("position=(-4.60, 0.50, 9.46)", output.After("inspect Player"));
     }
 
     [Fact]
@@ -122,6 +141,15 @@ public class MonsterTests
         Assert.Contains("FMOD start event:/SFX/Monsters/FOOTSTEP_FM", output);
         Assert.Contains("color=RGBA(0.000, 0.000, 0.000, 0.200)", output.After("inspect FootprintRight(Clone)"));
         Assert.InRange(output.After("inspect Player").Number("health"), 1, 99);
+    }
+
+    [Fact]
+    public void FootprintMonsterWalksOnWhenItsSightMeetsTheDoorHeldOpen()
+    {
+        string output = Host.Run(Play.NewGame + Play.Turn(180) + Play.Walk(40) + Play.Turn(180) + "frames 60; " + Play.Walk(120) +
+            "axis Mouse Y 5; frames 1; axis Mouse Y 0; frames 20; axis Interact 1; frames 2; axis Mouse Y -0.3; frames 16; axis Mouse Y 0; frames 30; inspect House/Doors/HallDoor; inspect FootprintMonster");
+        Assert.Contains("IsClosed=False", output.After("inspect House/Doors/HallDoor"));
+        Assert.Contains("AllowMovement=True", output.After("inspect FootprintMonster"));
     }
 
     [Fact]

@@ -141,5 +141,9 @@ public class PlayerTests
         Assert.Contains("FMOD start event:/SFX/Environment/DOOR_CLOSING_3", output);
         Assert.Contains("IsClosed=True", output.After("inspect House/Doors/LockedDoor"));
         Assert.Contains("localEuler=(-0.00, 0.00, 0.00)", output.After("inspect House/Doors/LockedDoor/Hinge"));
+
+        // Near a minute into the game, it still swings shut a degree a frame rather than snapping.
+        output = Host.Run(Play.ToLockedDoor + Play.Interact + "frames 3000; axis Interact 1; frames 2; axis Mouse Y -0.3; frames 5; axis Mouse Y 0; frames 1; axis Interact 0; frames 3; inspect House/Doors/LockedDoor/Hinge");
+        Assert.Contains("localEuler=(-0.00, 13.00, 0.00)", output.After("inspect House/Doors/LockedDoor/Hinge"));
     }
 }

@@ -40,6 +40,8 @@ public class WorldTests
             "inspect House/Props/Lamp; inspect House/Props/BugTornado; frames 30; inspect House/Props/Lamp; inspect House/Props/BugTornado; inspect House/Props/BugTornado/Sign; send Player OnDrawGizmosSelected; send House/Triggers/Window OnDrawGizmosSelected");
         string menu = output.After("inspect MenuCamera");
         Assert.Contains("screen=Screen 1920x1080 blit from Temporary with Hidden/StaticDistortion(Hidden/StaticDistortion: _ColorDrift=(1.00, ", menu);
+        // The second pass combines the distorted temporary with the frame.
+        Assert.Contains("_SourceTex=Frame, _VerticalJump=(1.00, 0.02, 0.00, 0.00)) pass 1", menu);
         Assert.Contains("textures=[Temporary 1920x1080 blit from Frame with Hidden/StaticDistortion", menu);
         Assert.Contains("_Distance=5, _HorizontalShake=10, _ScanLineJitter=(0.01, 1.00, 0.00, 0.00), _SourceTex=Frame", menu);
         Assert.Contains("pass 0 released", menu);
