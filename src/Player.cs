@@ -168,8 +168,10 @@ public class Player : MonoBehaviour {
         linearVelocity = ClampVectorOnCollisions(linearVelocity, collisionNormals);
         transform.Translate(linearVelocity * Time.deltaTime);
         
+        // Steps and their noise follow the gait GetAccelerationFromInput moved with.
+        bool isSprintGait = isSprinting && stamina != 0 && !isCrouching && !isInTightPlaceOwO;
         if (isGrounded) {
-            if (isSprinting && stamina != 0 && !isCrouching && !isInTightPlaceOwO) {
+            if (isSprintGait) {
                 // Steady speed is Acceleration / MovementDeceleration, so speed times their
                 // inverse is 1 at top speed and the cycle advances StepFrequency per second.
                 // Walking: 1 / 0.15 = 6.67 units/s gives 1.5 footsteps per second.
@@ -188,7 +190,7 @@ public class Player : MonoBehaviour {
                                                     "event:/SFX/Player/Footsteps/FOOTSTEP_WOOD",
                                                     true);
 
-            if (isSprinting && stamina != 0 && !isCrouching && !isInTightPlaceOwO) {
+            if (isSprintGait) {
                 EventManager.TriggerEvent<Vector3, float>(EVENT.ATTRACT_MONSTERS, transform.position, SprintNoiseMultiplier);
             }
             else if (isCrouching) {
