@@ -17,7 +17,7 @@ public class FootprintMonster : Monster
 
     NavMeshPath navMeshPath;
 
-    private Renderer rendererM;
+    private Renderer monsterRenderer;
 
     private Vector3 rotation; // get footprint rotation
     private Vector3 rightLocation;
@@ -25,9 +25,9 @@ public class FootprintMonster : Monster
     public float spawnTime; // time that ticks for respawning left and right footprints
     private Quaternion rotationQ; // get footprint rotation
     private Vector3 movePosition;
-    private bool allow;
+    private bool checkVisibility;
     public bool AllowMovement;
-    private bool timer;
+    private bool runFootprintTimer;
 
     private bool hasRightSpawned;
 
@@ -44,13 +44,13 @@ public class FootprintMonster : Monster
         if (player != null)
         {
             base.Start();
-            rendererM = gameObject.GetComponent<Renderer>();
+            monsterRenderer = gameObject.GetComponent<Renderer>();
             rightLocation = this.gameObject.transform.GetChild(0).position;
             leftLocation = this.gameObject.transform.GetChild(1).position;
             // The footprint is pitched 90 degrees back on x relative to the monster.
             rotation = new Vector3(transform.eulerAngles.x - 90f, transform.eulerAngles.y, transform.eulerAngles.z);
-            allow = true;
-            timer = true;
+            checkVisibility = true;
+            runFootprintTimer = true;
         }
     }
 
@@ -67,16 +67,16 @@ public class FootprintMonster : Monster
 
         rotationQ = transform.rotation;
 
-        if (timer == true)
+        if (runFootprintTimer == true)
         {
             TimerForSpawningFootprints();
         }
 
-        if (allow == true)
+        if (checkVisibility == true)
         {
             // isVisible is true when any camera renders the renderer. Only then is line of sight
             // tested; otherwise the monster always moves.
-            if (rendererM.isVisible == true)
+            if (monsterRenderer.isVisible == true)
             {
                 CheckFMLineOfSight();
             }
@@ -84,7 +84,7 @@ public class FootprintMonster : Monster
             {
                 AllowMovement = true;
                 navMeshAgent.isStopped = false;
-                timer = true;
+                runFootprintTimer = true;
             }
         }
 
@@ -106,7 +106,7 @@ public class FootprintMonster : Monster
             {
                 navMeshAgent.isStopped = true;
                 AllowMovement = false;
-                timer = false;
+                runFootprintTimer = false;
 
                 return;
             }
@@ -120,7 +120,7 @@ public class FootprintMonster : Monster
                     {
                         navMeshAgent.isStopped = false;
                         AllowMovement = true;
-                        timer = true;
+                        runFootprintTimer = true;
                         return;
                     }
                 }
@@ -130,14 +130,14 @@ public class FootprintMonster : Monster
                     {
                         navMeshAgent.isStopped = true;
                         AllowMovement = false;
-                        timer = false;
+                        runFootprintTimer = false;
                         return;
                     }
                     else if (!hit.transform.parent.parent.GetComponent<Door>().IsClosed)
                     {
                         navMeshAgent.isStopped = false;
                         AllowMovement = true;
-                        timer = true;
+                        runFootprintTimer = true;
                         return;
                     }
                 }
@@ -147,7 +147,7 @@ public class FootprintMonster : Monster
             {
                 navMeshAgent.isStopped = false;
                 AllowMovement = true;
-                timer = true;
+                runFootprintTimer = true;
             }
         }
     }
@@ -158,7 +158,7 @@ public class FootprintMonster : Monster
     /// </summary>
     private void TimerForSpawningFootprints()
     {
-        spawnTime += 1 * Time.deltaTime;
+        spawnTime += Time.deltaTime;
 
         if (spawnTime >= 0.5f && hasRightSpawned == false)
         {
@@ -222,7 +222,7 @@ public class FootprintMonster : Monster
     /// </summary>
     public void FadeOutFootprints()
     {
-        SpriteRenderer prints;
+        SpriteRenderer footprintRenderer;
 
         if (footprintList.Count > 6)
         {
@@ -230,23 +230,23 @@ public class FootprintMonster : Monster
             {
                 if (i == 0 || i == 1)
                 {
-                    prints = footprintList[i].GetComponent<SpriteRenderer>();
-                    prints.color = new Color(0, 0, 0, 0.2f);
+                    footprintRenderer = footprintList[i].GetComponent<SpriteRenderer>();
+                    footprintRenderer.color = new Color(0, 0, 0, 0.2f);
                 }
                 else if (i == 2 || i == 3)
                 {
-                    prints = footprintList[i].GetComponent<SpriteRenderer>();
-                    prints.color = new Color(0, 0, 0, 0.4f);
+                    footprintRenderer = footprintList[i].GetComponent<SpriteRenderer>();
+                    footprintRenderer.color = new Color(0, 0, 0, 0.4f);
                 }
                 else if (i == 4 || i == 5)
                 {
-                    prints = footprintList[i].GetComponent<SpriteRenderer>();
-                    prints.color = new Color(0, 0, 0, 0.6f);
+                    footprintRenderer = footprintList[i].GetComponent<SpriteRenderer>();
+                    footprintRenderer.color = new Color(0, 0, 0, 0.6f);
                 }
                 else if (i == 6 || i == 7)
                 {
-                    prints = footprintList[i].GetComponent<SpriteRenderer>();
-                    prints.color = new Color(0, 0, 0, 0.7f);
+                    footprintRenderer = footprintList[i].GetComponent<SpriteRenderer>();
+                    footprintRenderer.color = new Color(0, 0, 0, 0.7f);
                 }               
             }
         }
@@ -258,7 +258,7 @@ public class FootprintMonster : Monster
         Destroy(footprintList[0]);
         footprintList.RemoveAt(0);
         // Also drops prints destroyed elsewhere, so the count matches the live prints.
-        footprintList.RemoveAll(list_item => list_item == null);
+        footprintList.RemoveAll(footprint => footprint == null);
         HasObjectRemoved = true;
     }
 
@@ -290,8 +290,8 @@ public class FootprintMonster : Monster
         {
             if (hit.collider.tag == "Door")
             {
-                timer = false;
-                allow = false;
+                runFootprintTimer = false;
+                checkVisibility = false;
 
                 navMeshAgent.isStopped = true;
 
@@ -310,8 +310,8 @@ public class FootprintMonster : Monster
     /// </summary>
     public void RestoreMovement()
     {
-        timer = true;
-        allow = true;
+        runFootprintTimer = true;
+        checkVisibility = true;
         AllowMovement = true;
         navMeshAgent.isStopped = false;
     }

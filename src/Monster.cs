@@ -68,8 +68,8 @@ public abstract class Monster : MonoBehaviour
     protected bool checkedPathObstacle;
     protected bool waypointsLoaded;
     
-    protected IEnumerator wait;
-    protected IEnumerator waitM;
+    protected IEnumerator arrivalWait;
+    protected IEnumerator moveWait;
     protected RaycastHit hit;
     protected string currentOffMeshLink;
     /// <summary>
@@ -109,8 +109,8 @@ public abstract class Monster : MonoBehaviour
     /// To know from which room this doors list belong to
     /// </summary>
     /// <param name="doors"></param>
-    /// <param name="isDeathRoom"></param>
-    protected void OnUpdateDoorsID(List<int> doors, int isDeathRoom)
+    /// <param name="monsterDeathRoom"></param>
+    protected void OnUpdateDoorsID(List<int> doors, int monsterDeathRoom)
     {
         // Copies the ids, so later edits to the room trigger's list do not reach this monster.
         doorIds.Clear();
@@ -119,7 +119,7 @@ public abstract class Monster : MonoBehaviour
         {
             doorIds.Add(doors[i]);
         }
-        deathRoom = isDeathRoom;
+        deathRoom = monsterDeathRoom;
     }
 
     protected void OnCheckForMonsterDeathRoom()
@@ -252,8 +252,8 @@ public abstract class Monster : MonoBehaviour
         // can read 0 while a path is still pending.
         if (isRoaming)
         {
-            waitM = Wait(1);
-            StartCoroutine(waitM);
+            moveWait = Wait(1);
+            StartCoroutine(moveWait);
             return;
         }
 
@@ -268,8 +268,8 @@ public abstract class Monster : MonoBehaviour
         if (remainingDistance < 0.1f && remainingDistance >= 0f)
         {   
             // setting new paramaters 
-            wait = Wait(4);
-            StartCoroutine(wait);
+            arrivalWait = Wait(4);
+            StartCoroutine(arrivalWait);
             animator.SetFloat("Speed", 0);
             checkDestination = false;
         }

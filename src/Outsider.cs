@@ -92,19 +92,19 @@ public class Outsider : Monster
                 }
             }
 
-            Vector3 sPos = navMeshAgent.nextOffMeshLinkData.startPos;
-            Vector3 ePos = navMeshAgent.nextOffMeshLinkData.endPos;
-            Debug.DrawLine(sPos, ePos);
+            Vector3 linkStart = navMeshAgent.nextOffMeshLinkData.startPos;
+            Vector3 linkEnd = navMeshAgent.nextOffMeshLinkData.endPos;
+            Debug.DrawLine(linkStart, linkEnd);
 
             if (navMeshAgent.isOnOffMeshLink)
             {
-                RaycastHit hit2;
+                RaycastHit linkHit;
 
                 // A linecast along the current off-mesh link detects a door collider; the Door
                 // component is expected on the collider's grandparent.
-                if (Physics.Linecast(navMeshAgent.currentOffMeshLinkData.startPos, navMeshAgent.currentOffMeshLinkData.endPos, out hit2) && hit2.transform.parent != null && hit2.transform.parent.parent != null)
+                if (Physics.Linecast(navMeshAgent.currentOffMeshLinkData.startPos, navMeshAgent.currentOffMeshLinkData.endPos, out linkHit) && linkHit.transform.parent != null && linkHit.transform.parent.parent != null)
                 {
-                    if (hit2.transform.parent.parent.GetComponent<Door>() != null && hit2.transform.parent.parent.GetComponent<Door>().IsClosed == true && checkedPathObstacle == false)
+                    if (linkHit.transform.parent.parent.GetComponent<Door>() != null && linkHit.transform.parent.parent.GetComponent<Door>().IsClosed == true && checkedPathObstacle == false)
                     {
                         // A closed door halts the agent and steps back one waypoint; at index 0 it
                         // looks for another door instead.
@@ -120,7 +120,7 @@ public class Outsider : Monster
                             return;
                         }
                     }
-                    else if (hit2.transform.parent.parent.GetComponent<Door>() != null && hit2.transform.parent.parent.GetComponent<Door>().IsClosed == false && checkedPathObstacle == false)
+                    else if (linkHit.transform.parent.parent.GetComponent<Door>() != null && linkHit.transform.parent.parent.GetComponent<Door>().IsClosed == false && checkedPathObstacle == false)
                     {
                         StartCoroutine(MoveAcrossOffMeshLink());
                         checkedPathObstacle = true;
@@ -131,7 +131,7 @@ public class Outsider : Monster
             if (navMeshAgent.isOnOffMeshLink)
             {
                 // A link with nothing between its ends is crossed directly.
-                if (!Physics.Linecast(navMeshAgent.currentOffMeshLinkData.startPos, navMeshAgent.currentOffMeshLinkData.endPos, out RaycastHit hit3))
+                if (!Physics.Linecast(navMeshAgent.currentOffMeshLinkData.startPos, navMeshAgent.currentOffMeshLinkData.endPos, out _))
                 {
                     if (checkedPathObstacle == false)
                     {
@@ -275,10 +275,10 @@ public class Outsider : Monster
         else if (openDoors.Count != 0)
         {
             // Turns off both ends of the blocked link so the path is not chosen again.
-            OffMeshLink offMesh = navMeshAgent.currentOffMeshLinkData.offMeshLink.startTransform.GetComponent<OffMeshLink>();
-            OffMeshLink endOffMesh = navMeshAgent.currentOffMeshLinkData.offMeshLink.endTransform.GetComponent<OffMeshLink>();
-            offMesh.activated = false;
-            endOffMesh.activated = false;
+            OffMeshLink startOffMeshLink = navMeshAgent.currentOffMeshLinkData.offMeshLink.startTransform.GetComponent<OffMeshLink>();
+            OffMeshLink endOffMeshLink = navMeshAgent.currentOffMeshLinkData.offMeshLink.endTransform.GetComponent<OffMeshLink>();
+            startOffMeshLink.activated = false;
+            endOffMeshLink.activated = false;
 
             // Warps one unit behind the facing to leave the link before repathing.
             Vector3 position = transform.position - transform.forward;
@@ -290,23 +290,21 @@ public class Outsider : Monster
                 destination = player.position;
             }
 
-            Vector3 sPos = navMeshAgent.nextOffMeshLinkData.startPos;
-            Vector3 ePos = navMeshAgent.nextOffMeshLinkData.startPos;
-            Vector3 direction = navMeshAgent.nextOffMeshLinkData.startPos;
-            Vector3 wPos = navMeshAgent.nextOffMeshLinkData.endPos;
+            Vector3 linkStart = navMeshAgent.nextOffMeshLinkData.startPos;
+            Vector3 linkEnd = navMeshAgent.nextOffMeshLinkData.endPos;
 
             RaycastHit hit;
 
             // Moves through the next link if its door is open, or directly if nothing is in the
             // way.
-            if (Physics.Linecast(direction, wPos, out hit))
+            if (Physics.Linecast(linkStart, linkEnd, out hit))
             {
                 if(hit.transform.parent != null && hit.transform.parent.parent != null && hit.transform.parent.parent.GetComponent<Door>() != null && hit.transform.parent.parent.GetComponent<Door>().IsClosed == false)
                 {
                     Move(destination, true);
                 }
             }
-            else if (!Physics.Linecast(direction, wPos, out hit))
+            else if (!Physics.Linecast(linkStart, linkEnd, out hit))
             {
                 Move(destination, false);
                 navMeshAgent.autoRepath = false;

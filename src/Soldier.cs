@@ -70,10 +70,10 @@ public class Soldier : Monster
                 if (hit.collider.CompareTag("Player") && playerDistance < seeingDistance && stateMachine.CurrentState != attackState)
                 {
                     // Both wait coroutines must be set before either is stopped.
-                    if (wait != null && waitM != null)
+                    if (arrivalWait != null && moveWait != null)
                     {
-                        StopCoroutine(wait);
-                        StopCoroutine(waitM);
+                        StopCoroutine(arrivalWait);
+                        StopCoroutine(moveWait);
                     }
 
                     stateMachine.SetState(attackState, this);
@@ -116,10 +116,10 @@ public class Soldier : Monster
                 // then it is cleared.
                 if (Searching == true)
                 {
-                    if (wait != null && waitM != null)
+                    if (arrivalWait != null && moveWait != null)
                     {
-                        StopCoroutine(wait);
-                        StopCoroutine(waitM);
+                        StopCoroutine(arrivalWait);
+                        StopCoroutine(moveWait);
                     }
 
                     destination = player.position;
@@ -193,33 +193,33 @@ public class Soldier : Monster
         }
 
         // For example, 4 times 1.5 gives a hearing range of 6 units.
-        float minDistance = hearingDistance * noiseMultiplier;
+        float hearingRange = hearingDistance * noiseMultiplier;
         float distance = Vector3.Distance(transform.position, source);
 
         RaycastHit noiseHit;
 
         if (Physics.Linecast(transform.position, source, out noiseHit))
         {
-            if (!noiseHit.collider.CompareTag("Player") && distance <= minDistance && stateMachine.CurrentState != searchState)
+            if (!noiseHit.collider.CompareTag("Player") && distance <= hearingRange && stateMachine.CurrentState != searchState)
             {
                 stateMachine.SetState(searchState, this);
             }
 
             if (Roam == true)
             {
-                if (noiseHit.collider.CompareTag("Player") && distance <= minDistance)
+                if (noiseHit.collider.CompareTag("Player") && distance <= hearingRange)
                 {
                     TurnTowardsTarget();
                 }
             }
             else if (Search == true)
             {
-                if (noiseHit.collider.CompareTag("Player") && distance <= minDistance)
+                if (noiseHit.collider.CompareTag("Player") && distance <= hearingRange)
                 {
                     TurnTowardsTarget();
                     return;
                 }
-                else if (!noiseHit.collider.CompareTag("Player") && distance <= minDistance && stateMachine.CurrentState == searchState)
+                else if (!noiseHit.collider.CompareTag("Player") && distance <= hearingRange && stateMachine.CurrentState == searchState)
                 {
                     Searching = true;
                 }
@@ -260,7 +260,7 @@ public class Soldier : Monster
                 EventManager.TriggerEvent<float>(EVENT.CHANGE_PLAYER_HEALTH, gunDamage);
             }
 
-            StartCoroutine(WaitBeforeShooting(0.1f));
+            StartCoroutine(HideMuzzleFlash(0.1f));
         }
 
         // Misses still use up a round; after 8 shots the burst ends and the count refills.
@@ -275,7 +275,7 @@ public class Soldier : Monster
         }
     }
 
-    public IEnumerator WaitBeforeShooting(float time)
+    public IEnumerator HideMuzzleFlash(float time)
     {
         yield return new WaitForSeconds(time);
         muzzleFlash.enabled = false;

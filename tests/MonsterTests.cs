@@ -159,8 +159,8 @@ public class MonsterTests
         Assert.Contains("FMOD start event:/SFX/Environment/DOOR_CLOSING_3", output.After("frames 60"));
         string stopped = output.After("inspect FootprintMonster");
         Assert.Contains("isStopped=True", stopped);
-        Assert.Contains("allow=False", stopped);
-        Assert.Contains("allow=True", output.After("inspect FootprintMonster", 2));
+        Assert.Contains("checkVisibility=False", stopped);
+        Assert.Contains("checkVisibility=True", output.After("inspect FootprintMonster", 2));
     }
 
     [Fact]
