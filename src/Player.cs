@@ -54,7 +54,7 @@ public class Player : MonoBehaviour {
     private PlayerDamageEffect damageEffect;
     private List<Vector3> collisionNormals;
     private GameObject lookTarget;
-    private GameObject currentIntereactibleObject;
+    private GameObject currentInteractableObject;
     private float walkCycle = 0;
     private float stamina = 1f;
     private float health = 100f;
@@ -63,7 +63,7 @@ public class Player : MonoBehaviour {
     private bool isSprinting = false;
     private bool isCrouching = false;
     private bool isGrounded = false;
-    private bool isInTightPlaceOwO = false;
+    private bool isInTightPlace = false;
 
     Inventory inventory;
     Ray ray;
@@ -122,7 +122,7 @@ public class Player : MonoBehaviour {
         if (linearVelocity.sqrMagnitude < 0.1f) {
             stamina += 1 / StaminaRecoveryDuration * Time.deltaTime;
         }
-        else if (isSprinting && !isCrouching && !isInTightPlaceOwO) {
+        else if (isSprinting && !isCrouching && !isInTightPlace) {
             stamina -= 1 / StaminaDuration * Time.deltaTime;
         }
 
@@ -133,24 +133,24 @@ public class Player : MonoBehaviour {
             
             // if player stands, check for collision normals that would indicate
             // an object above the player
-            bool checkedIsInTightPlaceOwO = false;
+            bool checkedIsInTightPlace = false;
             if (!isCrouching) {
                 foreach (Vector3 normal in collisionNormals) {
                     // Normals point toward the player, so y below -0.5 means something is over the
                     // head within 60 degrees of straight up.
                     if (normal.y < -0.5f) {
-                        checkedIsInTightPlaceOwO = true;
+                        checkedIsInTightPlace = true;
                     }
                 }
             }
             // if there is collision above, do not stand up
-            if (checkedIsInTightPlaceOwO) {
+            if (checkedIsInTightPlace) {
                 print("Ouch");
-                isInTightPlaceOwO = true;
+                isInTightPlace = true;
             }
             // if there is no collision above, stand up
             else {
-                isInTightPlaceOwO = false;
+                isInTightPlace = false;
                 // Uses a fixed per-frame fraction, closing half the remaining gap each frame at
                 // 0.5.
                 collider.height = Mathf.Lerp(collider.height, newHeight, StanceChangeSpeed);
@@ -169,7 +169,7 @@ public class Player : MonoBehaviour {
         transform.Translate(linearVelocity * Time.deltaTime);
         
         // Steps and their noise follow the gait GetAccelerationFromInput moved with.
-        bool isSprintGait = isSprinting && stamina != 0 && !isCrouching && !isInTightPlaceOwO;
+        bool isSprintGait = isSprinting && stamina != 0 && !isCrouching && !isInTightPlace;
         if (isGrounded) {
             if (isSprintGait) {
                 // Steady speed is Acceleration / MovementDeceleration, so speed times their
@@ -177,7 +177,7 @@ public class Player : MonoBehaviour {
                 // Walking: 1 / 0.15 = 6.67 units/s gives 1.5 footsteps per second.
                 walkCycle += linearVelocity.magnitude * (MovementDeceleration / SprintAcceleration) * SprintStepFrequency * Time.deltaTime;
             }
-            else if (isCrouching || isInTightPlaceOwO) {
+            else if (isCrouching || isInTightPlace) {
                 walkCycle += linearVelocity.magnitude * (MovementDeceleration / CrouchAcceleration) * CrouchStepFrequency * Time.deltaTime;
             }
             else {
@@ -292,14 +292,14 @@ public class Player : MonoBehaviour {
             lookForce *= -1;
         }
 
-        if (lookTarget && lookTarget.tag == "Door" && !currentIntereactibleObject) {
+        if (lookTarget && lookTarget.tag == "Door" && !currentInteractableObject) {
             // The Door component sits two levels above the tagged collider.
             Door door = lookTarget.transform.parent.parent.GetComponent<Door>();
 
             // PRESS KEY TO INTERACT
             if (InputManager.Instance.KeyPressed(KEY.INTERACT)) {
 
-                currentIntereactibleObject = door.gameObject;
+                currentInteractableObject = door.gameObject;
 
                 // A locked door only tries the keys this press. The door stays held so the release
                 // branch still runs.
@@ -314,8 +314,8 @@ public class Player : MonoBehaviour {
             // END PRESS KEY TO INTERACT
         }
         // TILL KEY RELEASED
-        else if (currentIntereactibleObject) {
-            Door door = currentIntereactibleObject.GetComponent<Door>();
+        else if (currentInteractableObject) {
+            Door door = currentInteractableObject.GetComponent<Door>();
 
             if (InputManager.Instance.KeyDown(KEY.INTERACT)) {
                 door.Interact(lookForce);
@@ -323,7 +323,7 @@ public class Player : MonoBehaviour {
 
             if (InputManager.Instance.KeyReleased(KEY.INTERACT)) {
                 door.Release();
-                currentIntereactibleObject = null;
+                currentInteractableObject = null;
             }
         }
         // END TILL KEY RELEASED
@@ -341,7 +341,7 @@ public class Player : MonoBehaviour {
                 Vector3.up).normalized *
             input.magnitude;
 
-        if (isCrouching || isInTightPlaceOwO) {
+        if (isCrouching || isInTightPlace) {
             vector *= CrouchAcceleration;
         }
         else if (isSprinting && stamina != 0) {
@@ -393,12 +393,12 @@ public class Player : MonoBehaviour {
         Vector3 point2 = futurePosition + Vector3.up * offset;
         Collider[] overlaps = Physics.OverlapCapsule(point1, point2, collider.radius, ~LayerMask.GetMask("Player"));
         List<Vector3> normals = new List<Vector3>();
-        foreach (Collider hit in overlaps) {
-            if (!hit.isTrigger) {
+        foreach (Collider overlap in overlaps) {
+            if (!overlap.isTrigger) {
                 Vector3 collisionPointHit = transform.position;
-                Vector3 collisionPointCollider = hit.transform.position;
+                Vector3 collisionPointCollider = overlap.transform.position;
                 collisionPointHit = collider.ClosestPoint(collisionPointCollider) + (collisionPointHit - collisionPointCollider).normalized * 0.1f;
-                collisionPointCollider = hit.ClosestPoint(collisionPointHit);
+                collisionPointCollider = overlap.ClosestPoint(collisionPointHit);
                 Vector3 normal = (collisionPointHit - collisionPointCollider).normalized;
                 normals.Add(normal);
             }
