@@ -146,8 +146,7 @@ public class AudioManager : Singleton<AudioManager>
 
         if(name == "setTimelinePosition")
         {
-            int volumeToInt = (int)value;
-            eventInstance.setTimelinePosition(volumeToInt);
+            eventInstance.setTimelinePosition((int)value);
             return;
         }
 

@@ -39,8 +39,7 @@ public static class DataHandler
         // return if not exist
         if (File.Exists(dataloc) == false) return default;
         string readData = File.ReadAllText(dataloc);
-        
-        T noData = Activator.CreateInstance<T>(); 
+
         return JsonUtility.FromJson<T>(readData);
     }
 

@@ -51,7 +51,7 @@ public class IntroOutro : MonoBehaviour
         EventManager.TriggerEvent(EVENT.UPDATE_DOOR_LIST);
 
         // Spawning monsters
-        EventManager.TriggerEvent<MonsterActionParameters>(EVENT.MONSTER_ACTION, new MonsterActionParameters(MONSTER_ACTION.SPAWN, MONSTERS.OUTSIDER, new Vector3(10, 0, 0), new Vector3(0, 0, 0), true));
+        EventManager.TriggerEvent<MonsterActionParameters>(EVENT.MONSTER_ACTION, new MonsterActionParameters(MONSTER_ACTION.SPAWN, MONSTERS.OUTSIDER, new Vector3(10, 0, 0), Vector3.zero, true));
         EventManager.TriggerEvent<MonsterActionParameters>(EVENT.MONSTER_ACTION, new MonsterActionParameters(MONSTER_ACTION.SPAWN, MONSTERS.OLD_LADY, new Vector3(12.5f, 0, -5), new Vector3(0, 180, 0), true));
 
         EventManager.TriggerEvent<List<Vector3>>(EVENT.UPDATE_MONSTER_WAYPOINTS, Singleton<GameManager>.Instance.Waypoints);
@@ -88,11 +88,11 @@ public class IntroOutro : MonoBehaviour
         anim.speed = 1; // Resume the animation
 
         // If no INTRO instance exists, the default event instance from the field is sent instead.
-        foreach (KeyValuePair<string, FMOD.Studio.EventInstance> keyframe in Singleton<AudioManager>.Instance.audioInstances)
+        foreach (KeyValuePair<string, FMOD.Studio.EventInstance> audioInstance in Singleton<AudioManager>.Instance.audioInstances)
         {
-            if (keyframe.Key == "INTRO")
+            if (audioInstance.Key == "INTRO")
             {
-                eventInstance = keyframe.Value;
+                eventInstance = audioInstance.Value;
             }
         }
 

@@ -29,8 +29,8 @@ public struct MonsterActionParameters
     {
         this.Action = action;
         this.Monster = monster;
-        this.Location = new Vector3(0,0,0);
-        this.Rotation = new Vector3(0,0,0);
+        this.Location = Vector3.zero;
+        this.Rotation = Vector3.zero;
         this.IsIdleState = true;
     }
 }

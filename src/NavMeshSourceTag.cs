@@ -16,31 +16,31 @@ public class NavMeshSourceTag : MonoBehaviour
 
     void OnEnable()
     {
-        MeshFilter t = GetComponent<MeshFilter>();
-        if (t != null)
+        MeshFilter mf = GetComponent<MeshFilter>();
+        if (mf != null)
         {
-            m_Meshes.Add(t);
+            m_Meshes.Add(mf);
         }
 
-        Terrain tm = GetComponent<Terrain>();
-        if (tm != null)
+        Terrain t = GetComponent<Terrain>();
+        if (t != null)
         {
-            m_Terrains.Add(tm);
+            m_Terrains.Add(t);
         }
     }
 
     void OnDisable()
     {
-        MeshFilter t = GetComponent<MeshFilter>();
-        if (t != null)
+        MeshFilter mf = GetComponent<MeshFilter>();
+        if (mf != null)
         {
-            m_Meshes.Remove(t);
+            m_Meshes.Remove(mf);
         }
 
-        Terrain tm = GetComponent<Terrain>();
-        if (tm != null)
+        Terrain t = GetComponent<Terrain>();
+        if (t != null)
         {
-            m_Terrains.Remove(tm);
+            m_Terrains.Remove(t);
         }
     }
 

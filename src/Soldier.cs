@@ -47,7 +47,7 @@ public class Soldier : Monster
         muzzleFlash = this.gameObject.transform.GetChild(0).GetChild(0).GetChild(1).GetComponent<Light>();
         targetRotation = gun.transform.localRotation;
         // The first assignment is overwritten; the aim target is always the zero rotation.
-        targetRotation = Quaternion.Euler(0, 0, 0);
+        targetRotation = Quaternion.identity;
 
         StartCoroutine(WaitForLoadedWaypoints());
     }
@@ -239,7 +239,7 @@ public class Soldier : Monster
 
         // The burst starts only when the gun's rotation equals zero exactly, which the lerp
         // reaches only once it comes close enough.
-        if (gun.transform.localRotation == Quaternion.Euler(0, 0, 0))
+        if (gun.transform.localRotation == Quaternion.identity)
         {
             isShooting = true;
             // Fires every 0.4 s; allowAiming false stops Aim from starting a second repeat.

@@ -65,13 +65,12 @@ public class StaticDistortion : MonoBehaviour {
 
         // First pass writes the distorted image into a temporary of the same size as the source.
         Graphics.Blit(source, tempTexture, staticDistortion, 0);
-        var lastTexture = tempTexture;
 
         // Apply to the source
         staticDistortion.SetTexture("_SourceTex", source);
         // Second pass reads the temporary as its main texture and the untouched frame through
         // _SourceTex.
-        Graphics.Blit(lastTexture, destination, staticDistortion, 1);
+        Graphics.Blit(tempTexture, destination, staticDistortion, 1);
 
         // The temporary must be released every frame or the render texture pool keeps growing.
         RenderTexture.ReleaseTemporary(tempTexture);
