@@ -47,13 +47,13 @@ public class UIManager : Singleton<UIManager>
         // click events, without adding a second one where one already exists.
         void AddScriptRecursive(Transform root)
         {
-            foreach (Transform children in root)
+            foreach (Transform child in root)
             {
-                if (children.GetComponent<Button>() && !children.GetComponent<InteractableUIElement>())
+                if (child.GetComponent<Button>() && !child.GetComponent<InteractableUIElement>())
                 {
-                    children.gameObject.AddComponent<InteractableUIElement>();
+                    child.gameObject.AddComponent<InteractableUIElement>();
                 }
-                AddScriptRecursive(children);
+                AddScriptRecursive(child);
             }
         }
         AddScriptRecursive(transform);
@@ -112,8 +112,8 @@ public class UIManager : Singleton<UIManager>
                     // The corners come in the order bottom-left, top-left, top-right,
                     // bottom-right, so the midpoint of 0 and 2 is the middle of the button. Text
                     // is placed there at rest.
-                    Vector3 bottomRightCorner = (worldCorners[0] + worldCorners[2]) / 2;
-                    buttonText.position = bottomRightCorner;
+                    Vector3 buttonMiddle = (worldCorners[0] + worldCorners[2]) / 2;
+                    buttonText.position = buttonMiddle;
                 }
             }
         }
@@ -157,20 +157,20 @@ public class UIManager : Singleton<UIManager>
             // arrow at the middle of the left edge.
             Vector3[] worldCorners = new Vector3[4];
             element.GetWorldCorners(worldCorners);
-            Vector3 rightCorner = (worldCorners[0] + worldCorners[2]) / 2;
-            Vector3 leftCorner = (worldCorners[0] + worldCorners[1]) / 2;
+            Vector3 buttonMiddle = (worldCorners[0] + worldCorners[2]) / 2;
+            Vector3 leftEdgeMiddle = (worldCorners[0] + worldCorners[1]) / 2;
 
             switch (interaction)
             {   
                 case INTERACTION.MOUSE_ENTER:
                 case INTERACTION.MOUSE_UP:
-                    buttonText.position = rightCorner + Vector3.right * 16f;
+                    buttonText.position = buttonMiddle + Vector3.right * 16f;
                     mouseOverArrow.gameObject.SetActive(true);
-                    mouseOverArrow.position = leftCorner;
+                    mouseOverArrow.position = leftEdgeMiddle;
                     break;
                 case INTERACTION.MOUSE_EXIT:
                 case INTERACTION.MOUSE_DOWN:
-                    buttonText.position = rightCorner;
+                    buttonText.position = buttonMiddle;
                     mouseOverArrow.gameObject.SetActive(false);
                     break;
             }
